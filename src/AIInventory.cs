@@ -1,0 +1,66 @@
+using CoverShooter;
+using UnityEngine;
+
+/// <summary>
+/// Equips a computer-controlled fighter with a chosen or random weapon in its first slot.
+/// </summary>
+public class AIInventory : MonoBehaviour
+{
+
+    private CharacterMotor characterMotor;
+    [SerializeField]
+    private Transform WeaponPlaceTransform;
+
+    public int WeaponID;
+    public bool RandomWeapon = true;
+
+    void Start()
+    {
+        characterMotor = GetComponent<CharacterMotor>();
+
+        if (RandomWeapon == true)
+        {
+            // Rerolls until the item has a prefab and is not a chainsaw; loops forever if no item
+            // qualifies.
+            do
+            {
+                WeaponID = Random.Range(0, IngameScript.weaponItems.Items.Length);
+            }
+            while (IngameScript.weaponItems.Items[WeaponID].prefab == null || IngameScript.weaponItems.Items[WeaponID].type == WeaponType.ChainSaw);
+            SetWeapon(WeaponID, 0);
+        }
+        else
+        {
+            SetWeapon(WeaponID, 0);
+        }
+    }
+    private void SetWeapon(int id, int index)
+    {
+        Item itemb = IngameScript.weaponItems.Items[id];
+        WeaponDescription[] array = characterMotor.Weapons;
+        if (WeaponPlaceTransform == null)
+        {
+            // With no mount point set, the weapon is parented to the right-hand bone, which needs
+            // a humanoid Animator.
+            WeaponPlaceTransform = GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand);
+        }
+        GameObject gameObject = (GameObject)Object.Instantiate(itemb.prefab, WeaponPlaceTransform);
+        Gun component = gameObject.GetComponent<Gun>();
+        if (component)
+        {
+            component.weaponID = id;
+        }
+        gameObject.name = itemb.name;
+        // Destroys the weapon already in the slot so no orphaned object is left behind.
+        if (array[index].Item)
+        {
+            Object.Destroy(array[index].Item);
+        }
+        array[index].Item = gameObject;
+        array[index].Type = itemb.type;
+        characterMotor.Weapons = array;
+        // Passes id + 1 because the selection given to InputWeapon is one higher than the item
+        // index.
+        characterMotor.InputWeapon(id + 1);
+    }
+}

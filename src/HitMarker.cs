@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HitMarker : MonoBehaviour
+{
+	Image image;
+	Color color=Color.white;
+	public Transform Target;
+	[SerializeField]
+	Transform Camera;
+	Transform character;
+	private void Start()
+	{
+		image = GetComponent<Image>();
+	}
+	private void OnEnable()
+	{
+		color.a = 1;
+	}
+	float rotation;
+	Vector2 v1;
+	Vector2 v2;
+	Vector2 targetDir;
+
+	float AngleInDeg(Vector3 vec1, Vector3 vec2)
+	{
+		// Returns the angle in degrees of vec2 as seen from vec1, in the plane given by the x and
+		// y of the vectors.
+		return Mathf.Atan2(vec2.y - vec1.y, vec2.x - vec1.x) * 180 / 3.14159265359f;
+	}
+	// Update is called once per frame
+	void Update()
+    {
+		// Lerping toward 0 at deltaTime speed gives an exponential fade, and the marker disables
+		// itself once alpha drops below 0.01.
+		color.a = Mathf.Lerp(color.a,0, Time.deltaTime);
+		image.color = color;
+		if (color.a<0.01)
+		{
+			gameObject.SetActive(false);
+		}
+		if (Target)
+		{
+			// World x/z are mapped to 2D x/y, so the marker points at the target on the ground
+			// plane, corrected for camera yaw.
+			v1.x = Camera.position.x;
+			v1.y = Camera.position.z;
+			v2.x = Target.position.x;
+			v2.y = Target.position.z;
+			float angle = AngleInDeg(v1, v2) - 90 + Camera.eulerAngles.y;
+			transform.rotation = Quaternion.Euler(0, 0, angle);
+		}
+		
+	}
+}

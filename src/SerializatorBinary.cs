@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.IO;
+
+public class SerializatorBinary
+{
+    public static void SaveBinary(DataState state, string dataPath)
+    {
+        BinaryFormatter formatter = new BinaryFormatter();
+        // FileMode.Create truncates an existing file, so each save fully replaces the previous
+        // one.
+        FileStream stream = new FileStream(dataPath, FileMode.Create);
+        formatter.Serialize(stream, state);
+        stream.Close();
+    }
+
+    public static DataState LoadBinary(string dataPath)
+    {
+        BinaryFormatter formatter = new BinaryFormatter();
+        formatter.Binder = new SaveTypesBinder();
+        // FileMode.Open throws if the file is missing, so it must exist before loading.
+        FileStream stream = new FileStream(dataPath, FileMode.Open);
+        DataState state = (DataState)formatter.Deserialize(stream);
+        stream.Close();
+        return state;
+    }
+
+    /// <summary>
+    /// Binds only the save types; any other type named in the stream throws SerializationException
+    /// and aborts the load.
+    /// </summary>
+    private sealed class SaveTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == typeof(DataState) || type == typeof(SaveData) ||
+                type == typeof(List<SaveData>) || type == typeof(SaveData[]))
+            {
+                return type;
+            }
+            throw new SerializationException("Unexpected type in save file: " + typeName);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+public class TrainScript : MonoBehaviour
+{
+
+    [SerializeField] TrainManager trainManager;
+
+    [SerializeField] IngameManager ingameManager;
+    int startTime;
+
+    [SerializeField] float speed = 20;
+
+    [SerializeField] Transform[] trains;
+    [SerializeField] float[] bdists;
+    [SerializeField] float[] followdists;
+    float dist;
+
+    Vector3 p1;
+    Vector3 p2;
+
+    Vector3 relativePos;
+
+    float d1;
+    float d2;
+
+    float adist;
+
+    [SerializeField] Transform[] Wheels;
+    [SerializeField] float WheelSpeed = 2;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        // Each car trails the lead car by its straight-line start distance. followdists[0] stays
+        // 0.
+        followdists = new float[trains.Length];
+        for (int i = 1; i < trains.Length; i++)
+        {
+            followdists[i] += Vector3.Distance(trains[0].position, trains[i].position);
+        }
+        ingameManager = IngameManager.instance;
+    }
+
+    void LateUpdate()
+    {
+        // Elapsed seconds since the match start divided by speed gives laps, so speed is seconds
+        // per lap. The fractional lap is scaled to loop length; 50s with speed 20 gives 0.5 of
+        // allDistance. Using server time keeps every client in step.
+        dist = ((PhotonNetwork.ServerTimestamp - ingameManager.StartTime) / 1000.0f / speed) % 1f * (trainManager.allDistance);
+
+        for (int i = 0; i < trains.Length; i++)
+        {
+
+            // The front point is half a car length (bdists) ahead and the rear point half behind,
+            // both wrapped into the loop range.
+            d1 = dist - followdists[i] + bdists[i] / 2;
+            if (d1 < 0)
+            {
+
+                d1 = trainManager.allDistance + d1;
+            }
+            // Only d1 can pass the loop length, because it adds half the car length.
+            if (trainManager.allDistance < d1)
+            {
+                d1 -= trainManager.allDistance;
+            }
+
+            d2 = dist - bdists[i] / 2 - followdists[i];
+            if (d2 < 0)
+            {
+
+                d2 = trainManager.allDistance + d2;
+            }
+
+
+            p1 = trainManager.GetPoint(d1);
+            p2 = trainManager.GetPoint(d2);
+
+            // The car faces from its rear point to its front point and sits midway between them.
+            relativePos = p1 - p2;
+            trains[i].rotation = Quaternion.LookRotation(relativePos, Vector3.up);
+            trains[i].position = Vector3.Lerp(p1, p2, 0.5f);
+        }
+        for (int i = 0; i < Wheels.Length; i++)
+        {
+            Wheels[i].localRotation *= Quaternion.Euler(0, 0, (PhotonNetwork.ServerTimestamp - ingameManager.StartTime) / 1000.0f * WheelSpeed);
+        }
+    }
+}
