@@ -59,8 +59,7 @@ public class AIInventory : MonoBehaviour
         array[index].Item = gameObject;
         array[index].Type = itemb.type;
         characterMotor.Weapons = array;
-        // Passes id + 1 because the selection given to InputWeapon is one higher than the item
-        // index.
-        characterMotor.InputWeapon(id + 1);
+        // InputWeapon takes the 1-based slot, so the weapon just placed at index is slot index + 1.
+        characterMotor.InputWeapon(index + 1);
     }
 }

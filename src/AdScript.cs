@@ -20,6 +20,18 @@ public class AdScript : MonoBehaviour
 
     public void Start()
     {
+        instantitate = this;
+        rewardBasedVideo = RewardBasedVideoAd.Instance;
+        rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
+        rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+        rewardBasedVideo.OnAdOpening += HandleRewardBasedVideoOpened;
+        rewardBasedVideo.OnAdStarted += HandleRewardBasedVideoStarted;
+        rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+        rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
+        rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
+        RequestBanner();
+        RequestInterstitial();
+        RequestRewardBasedVideo();
     }
 
     // Returns an ad request with custom ad targeting.
@@ -66,7 +78,6 @@ public class AdScript : MonoBehaviour
     {
         if (SaveSystem.GetInt("noads", 0) == 0)
         {
-            // Throws if RequestInterstitial has never run, because interstitial is still null.
             if (this.interstitial.IsLoaded())
             {
                 this.interstitial.Show();
@@ -91,7 +102,6 @@ public class AdScript : MonoBehaviour
 
     public void ShowRewardVideo()
     {
-        // rewardBasedVideo is never assigned in this class, so it must be set before this call.
         this.rewardBasedVideo.Show();
     }
 

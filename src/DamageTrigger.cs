@@ -24,7 +24,7 @@ public class DamageTrigger : MonoBehaviour
                     Bot bot = other.GetComponent<Bot>();
                     if (bot)
                     {
-                        bot.OnHitPhoton(Vector3.zero, 50f, -1);
+                        bot.OnHitPhoton(Vector3.zero, 50f, -1, default(PhotonMessageInfo));
                     }
                 }
             }

@@ -615,6 +615,22 @@ public class MenuScript : MonoBehaviour
         ItemShowPos.gameObject.SetActive(false);
     }
 
+    public void BuyItem()
+    {
+        if (MoneyPanelScript.GetMoney() >= selectedcost)
+        {
+            MoneyPanelScript.AddMoney(-selectedcost, 0);
+            SaveSystem.SetInt(AvailablePrefName + selectedID, 1);
+            SetShopItem(selectedID);
+            ClothItem.RefreshItems();
+            BuyButton.SetActive(false);
+        }
+        else
+        {
+            Donthaveenught.SetActive(true);
+        }
+    }
+
 
     public void Play()
 	{

@@ -312,6 +312,10 @@ public class PlayFabManager : MonoBehaviour
         for (int i = 0; i < FailEvent.Length; i++)
         {
             FailEvent[i] = null;
+            Action queued = SuccessEvent[i];
+            SuccessEvent[i] = null;
+            if (queued != null)
+                queued ();
         }
 
         var inputname2 = FindObjectOfType<InputFieldName> ();

@@ -109,7 +109,7 @@ public class RocketRideScript : MonoBehaviour
         // Deals damage again on every frame the player stays below deathY.
         if (playerPos.y < deathY)
         {
-            IngameManager.myPlayer.GetComponent<CharacterHealth>().Deal(2000f, bodyshot: false, -1);
+            IngameManager.myPlayer.GetComponent<CharacterHealth>().Deal(2000f, AttackerisMyPlayer: false, -1);
         }
 
         // One cell per 20 units along -x. With BoxStart.x 100 and player x 65, 35/20 = 1.75 rounds

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CoverShooter
+{
+    public class Cover : MonoBehaviour
+    {
+    }
+}

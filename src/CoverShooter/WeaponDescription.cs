@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+
+namespace CoverShooter
+{
+    [Serializable]
+    public struct WeaponDescription
+    {
+        public GameObject Item;
+        public WeaponType Type;
+    }
+}

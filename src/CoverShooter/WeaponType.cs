@@ -1,0 +1,11 @@
+namespace CoverShooter
+{
+    public enum WeaponType
+    {
+        Pistol,
+        Rifle,
+        Tool,
+        ChainSaw,
+        Medkit
+    }
+}

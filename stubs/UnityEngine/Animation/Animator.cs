@@ -1,0 +1,108 @@
+// Stand-in for UnityEngine's Animator: parameters in dictionaries, humanoid bones found by name, and a current state set by the last trigger.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum HumanBodyBones
+    {
+        Hips = 0,
+        Spine = 7,
+        Head = 10,
+        RightHand = 18,
+        UpperChest = 54
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string state;
+
+        public bool IsName(string name)
+        {
+            return state != null && (name == state || name == "Base Layer." + state);
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        Dictionary<string, float> floats = new Dictionary<string, float>();
+        Dictionary<string, int> ints = new Dictionary<string, int>();
+        Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        string state;
+        float stateEnd;
+
+        public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public void SetTrigger(string name)
+        {
+            state = name;
+            float length = runtimeAnimatorController is null ? 0f : runtimeAnimatorController.StateLength(name);
+            stateEnd = length > 0f && speed > 0f ? Time.time + length / speed : float.PositiveInfinity;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+        }
+
+        public bool GetBool(string name)
+        {
+            return bools.TryGetValue(name, out var v) && v;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            floats[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return floats.TryGetValue(name, out var v) ? v : 0f;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            ints[name] = value;
+        }
+
+        public int GetInteger(string name)
+        {
+            return ints.TryGetValue(name, out var v) ? v : 0;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            if (Time.time >= stateEnd)
+            {
+                state = null;
+            }
+            return new AnimatorStateInfo { state = state };
+        }
+
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId)
+        {
+            string bone = humanBoneId.ToString().ToLowerInvariant();
+            Transform partial = null;
+            var queue = new Queue<Transform>();
+            queue.Enqueue(transform);
+            while (queue.Count > 0)
+            {
+                Transform t = queue.Dequeue();
+                string n = t.name.ToLowerInvariant();
+                if (n.EndsWith(bone))
+                {
+                    return t;
+                }
+                if (partial == null && n.Contains(bone))
+                {
+                    partial = t;
+                }
+                foreach (Transform child in t)
+                {
+                    queue.Enqueue(child);
+                }
+            }
+            return partial;
+        }
+    }
+}
