@@ -10,12 +10,6 @@ public static class SaveSystem
 {
     private static DataState state;
 
-    static SaveSystem()
-    {
-        // The stand-in player's reset acts as a restart: the state is read from the file again.
-        UnityEngine.StandIn.Player.Resetting += () => state = null;
-    }
-
     private static string DataPath
     {
         get { return Path.Combine(Application.persistentDataPath, "save.dat"); }

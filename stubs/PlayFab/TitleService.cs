@@ -176,6 +176,7 @@ namespace PlayFab
                 }
                 catch (Exception e)
                 {
+                    Player.Exceptions.Add(e);
                     Debug.LogException(e);
                 }
             }

@@ -55,7 +55,7 @@ namespace UnityEngine.StandIn
             Time.delta = seconds;
             Engine.RunStarts();
             Time.inFixed = true;
-            while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6)
+            while (Time.fixedDeltaTime > 0f && Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6)
             {
                 Time.fixedNow += Time.fixedDeltaTime;
                 Engine.Broadcast("FixedUpdate");
