@@ -75,6 +75,34 @@ public abstract class HostTest : IDisposable
         return component;
     }
 
+    /// <summary>Sets a serialized field, private ones too, as the scene file would.</summary>
+    protected static void Set(object target, string field, object value)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null)
+            {
+                info.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    protected static object Get(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null)
+            {
+                return info.GetValue(target);
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
     protected static void NoErrors()
     {
         Assert.Empty(Player.Exceptions);
