@@ -34,6 +34,22 @@ public class AdScript : MonoBehaviour
         RequestRewardBasedVideo();
     }
 
+    // The rewarded video is one shared instance, so the handlers of an AdScript from an earlier
+    // scene load must not pay again.
+    private void OnDestroy()
+    {
+        if (rewardBasedVideo != null)
+        {
+            rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+            rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+            rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+            rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+            rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+            rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+            rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+        }
+    }
+
     // Returns an ad request with custom ad targeting.
     private AdRequest CreateAdRequest()
     {

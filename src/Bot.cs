@@ -65,6 +65,7 @@ public class Bot : MonoBehaviour {
         animator = GetComponent<Animator>();
         audioSource = GetComponent<AudioSource>();
         botManager = BotManager.instance;
+        ingameManager = IngameManager.instance;
         Spine = animator.GetBoneTransform(HumanBodyBones.Spine);
         botManager.RegistBot(this);
         for (int i = 0; i < 2; i++) {

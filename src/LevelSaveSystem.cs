@@ -73,8 +73,8 @@ public class LevelSaveSystem : MonoBehaviour
                 buildvIDs[i] = t.vID;
 
                 // Positions are stored as grid cells; Load converts them back with fixed offsets,
-                // so grid size and posOffset must stay matched to those.
-                v = BS.PosToGrid(t.transform.position + BS.posOffset);
+                // so the grid size must stay matched to those.
+                v = BS.PosToGrid(t.transform.position);
                 buildPoses[i * 3] = v.x;
                 buildPoses[i * 3 + 1] = v.y;
                 buildPoses[i * 3 + 2] = v.z;
@@ -152,7 +152,8 @@ public class LevelSaveSystem : MonoBehaviour
                 // Loading assumes the same saved order and a Vehicles array no longer than when
                 // saved, or indexing runs past the stored arrays.
                 var s = BS.GridToPos(new Vector3Int(saveClass.buildPoses[i*3], saveClass.buildPoses[i*3+1], saveClass.buildPoses[i*3+2]));
-                // These fixed offsets undo the posOffset applied before PosToGrid on save.
+                // These fixed offsets take the cell's corner back to its centre, where the piece
+                // stood (less most of the preview's HeightOffset).
                 s.x -= 2.5f;
                 s.y -= 1.7f;
                 s.z -= 2.5f;

@@ -28,7 +28,7 @@ public class TrainManager : MonoBehaviour
     {
         int target = 1;
 
-        for (int i = 0; i < Distances.Length; i++)
+        for (int i = 1; i < Distances.Length; i++)
         {
             if (Distances[i] >= dist)
             {

@@ -1,5 +1,6 @@
-// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): nothing is ever loaded, filled or shown; a test may report a reward.
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): nothing is ever loaded, filled or shown; banners made and hidden are recorded; a test may report a reward.
 using System;
+using System.Collections.Generic;
 using UnityEngine.StandIn;
 
 namespace GoogleMobileAds.Api
@@ -71,12 +72,23 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
+        // Host: every banner made, in order; StandInHidden: Hide was called last (not Show).
+        public static readonly List<BannerView> StandInViews = new List<BannerView>();
+
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
+        static BannerView()
+        {
+            Player.Resetting += StandInViews.Clear;
+        }
+
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
+            StandInViews.Add(this);
         }
+
+        public bool StandInHidden { get; private set; }
 
         public void LoadAd(AdRequest request)
         {
@@ -84,10 +96,12 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            StandInHidden = false;
         }
 
         public void Hide()
         {
+            StandInHidden = true;
         }
 
         public void Destroy()
