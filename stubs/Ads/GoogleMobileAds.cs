@@ -7,20 +7,17 @@ namespace GoogleMobileAds.Api
 {
     public enum AdPosition
     {
-        Top,
         Bottom
     }
 
     public enum Gender
     {
-        Unknown,
-        Male,
-        Female
+        Male
     }
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(), SmartBanner = new AdSize();
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public class AdRequest
@@ -149,11 +146,6 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-        }
-
-        public bool IsLoaded()
-        {
-            return false;
         }
 
         public void Show()

@@ -76,21 +76,15 @@ namespace ControlFreak2
 
     public class TouchButtonSpriteAnimator : MonoBehaviour
     {
-        public Sprite sprite;
-
         public void SetSprite(Sprite sprite)
         {
-            this.sprite = sprite;
         }
     }
 
     public class TouchJoystickSpriteAnimator : MonoBehaviour
     {
-        public Sprite sprite;
-
         public void SetSprite(Sprite sprite)
         {
-            this.sprite = sprite;
         }
     }
 }

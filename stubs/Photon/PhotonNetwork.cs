@@ -86,9 +86,6 @@ public static partial class PhotonNetwork
     }
 
     public static bool connected => offline || online;
-    public static bool connectedAndReady => offline || (online && !busy);
-    public static bool insideLobby => lobby;
-    public static bool inRoom => current != null;
     public static Room room => current;
     public static PhotonPlayer player => local;
     public static bool isMasterClient => offline || (current != null && current.masterId == local.ID);

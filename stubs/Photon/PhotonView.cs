@@ -10,8 +10,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
     public int ownerId;
     public object[] instantiationData;
 
-    public PhotonPlayer owner => PhotonPlayer.Find(ownerId);
-
     public bool isMine => PhotonNetwork.offlineMode || ownerId == PhotonNetwork.player.ID || (ownerId == 0 && PhotonNetwork.isMasterClient);
 
     public void TransferOwnership(PhotonPlayer newOwner)
@@ -40,7 +38,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
     void ExecuteRpc(string methodName, object[] args)
     {
-        var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.ServerTimestamp, this);
+        var info = new PhotonMessageInfo(PhotonNetwork.player);
         bool found = false;
         foreach (var behaviour in GetComponents<UnityEngine.MonoBehaviour>())
         {
@@ -104,17 +102,11 @@ public class PhotonView : UnityEngine.MonoBehaviour
 public struct PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
-    public readonly PhotonView photonView;
-    readonly int timeInt;
 
-    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+    public PhotonMessageInfo(PhotonPlayer player)
     {
         sender = player;
-        timeInt = timestamp;
-        photonView = view;
     }
-
-    public double timestamp => (uint)timeInt / 1000.0;
 }
 
 public enum PhotonTargets
@@ -124,7 +116,6 @@ public enum PhotonTargets
     MasterClient,
     AllBuffered,
     OthersBuffered,
-    AllViaServer,
     AllBufferedViaServer
 }
 

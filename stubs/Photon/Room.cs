@@ -77,7 +77,6 @@ public class PhotonPlayer
     public int ID { get; internal set; }
     public string NickName { get; set; }
     public bool IsLocal { get; private set; }
-    public bool IsMasterClient => PhotonNetwork.room != null ? PhotonNetwork.room.masterId == ID : IsLocal && PhotonNetwork.offlineMode;
 
     public static PhotonPlayer Find(int ID)
     {
@@ -99,18 +98,8 @@ public class PhotonPlayer
 
 public enum DisconnectCause
 {
-    DisconnectByServerUserLimit = 1042,
     ExceptionOnConnect = 1023,
-    DisconnectByServerTimeout = 1041,
-    DisconnectByServerLogic = 1043,
-    Exception = 1026,
-    InvalidAuthentication = 32767,
-    MaxCcuReached = 32757,
-    InvalidRegion = 32756,
-    SecurityExceptionOnConnect = 1022,
-    DisconnectByClientTimeout = 1040,
-    InternalReceiveException = 1039,
-    AuthenticationTicketExpired = 32753
+    DisconnectByServerTimeout = 1041
 }
 
 public static class SceneManagerHelper

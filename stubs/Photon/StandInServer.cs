@@ -10,8 +10,6 @@ public static partial class PhotonNetwork
 
         public static bool Unreachable;
 
-        public static IEnumerable<Room> Rooms => rooms.Values;
-
         public static Room AddRoom(string name, bool visible = true, bool open = true, int playerCount = 1, int maxPlayers = 0, Hashtable customProperties = null)
         {
             var r = new Room(name, null) { IsVisible = visible, IsOpen = open, MaxPlayers = maxPlayers };

@@ -56,7 +56,6 @@ namespace PlayFab
             var a = TitleService.ById(playFabId);
             return a == null ? new List<FriendInfo>() : a.Friends.Select(f => new FriendInfo
             {
-                FriendPlayFabId = f.Key,
                 TitleDisplayName = TitleService.ById(f.Key).Name,
                 Tags = new List<string> { f.Value }
             }).ToList();
@@ -128,7 +127,7 @@ namespace PlayFab
             return a;
         }
 
-        internal static void Call<T>(string api, bool needsLogin, Func<T> work, Action<T> ok, Action<PlayFabError> fail, object customData) where T : PlayFabResultCommon
+        internal static void Call<T>(string api, bool needsLogin, Func<T> work, Action<T> ok, Action<PlayFabError> fail) where T : PlayFabResultCommon
         {
             bool offline = PlayFabStandIn.Offline;
             pending.Add(new KeyValuePair<int, Action>(Time.frameCount, () =>
@@ -146,7 +145,6 @@ namespace PlayFab
                         throw new PlayFabFailure(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                     }
                     result = work();
-                    result.CustomData = customData;
                 }
                 catch (PlayFabFailure f)
                 {
@@ -230,7 +228,7 @@ namespace PlayFab
                 throw new PlayFabFailure(PlayFabErrorCode.NameNotAvailable, "Name not available");
             }
             Current.Name = r.DisplayName;
-            return new UpdateUserTitleDisplayNameResult { DisplayName = r.DisplayName };
+            return new UpdateUserTitleDisplayNameResult();
         }
 
         internal static GetLeaderboardResult GetLeaderboard(GetLeaderboardRequest r)

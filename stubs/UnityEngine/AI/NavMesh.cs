@@ -6,16 +6,12 @@ namespace UnityEngine.AI
     public enum NavMeshPathStatus
     {
         PathComplete = 0,
-        PathPartial = 1,
         PathInvalid = 2
     }
 
     public struct NavMeshHit
     {
         public Vector3 position;
-        public Vector3 normal;
-        public float distance;
-        public bool hit;
     }
 
     public sealed class NavMeshPath
@@ -43,7 +39,7 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 

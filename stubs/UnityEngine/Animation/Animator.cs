@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator: parameters in dictionaries, humanoid bones found by name, and a current state set by the last trigger.
+// Stand-in for UnityEngine's Animator: parameters accepted and not kept, humanoid bones found by name, and a current state set by the last trigger.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,9 +24,6 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        Dictionary<string, float> floats = new Dictionary<string, float>();
-        Dictionary<string, int> ints = new Dictionary<string, int>();
-        Dictionary<string, bool> bools = new Dictionary<string, bool>();
         string state;
         float stateEnd;
 
@@ -42,32 +39,10 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out var v) && v;
         }
 
         public void SetFloat(string name, float value)
         {
-            floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out var v) ? v : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return ints.TryGetValue(name, out var v) ? v : 0;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -24,11 +24,7 @@ namespace UnityEngine
 
         internal bool IsEnabled => this is not Behaviour b || b.m_enabled;
 
-        public bool CompareTag(string tag) => go.m_tag == tag;
-
         public T GetComponent<T>() => go.GetComponent<T>();
-
-        public Component GetComponent(Type type) => go.GetComponent(type);
 
         public T[] GetComponents<T>() => go.GetComponents<T>();
 
@@ -66,8 +62,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabledState;
     }
 
     public class MonoBehaviour : Behaviour
@@ -83,19 +77,6 @@ namespace UnityEngine
                 routine.done = true;
             }
         }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in Engine.Cos)
-            {
-                if (ReferenceEquals(co.owner, this) && co.root == routine)
-                {
-                    co.done = true;
-                }
-            }
-        }
-
-        public void StopAllCoroutines() => Engine.StopCos(c => ReferenceEquals(c.owner, this));
 
         public static void print(object message) => Debug.Log(message);
     }

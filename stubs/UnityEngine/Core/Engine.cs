@@ -389,7 +389,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, root = routine };
+            var co = new Coroutine { owner = mb };
             co.stack.Push(routine);
             Advance(co);
             if (!co.done)

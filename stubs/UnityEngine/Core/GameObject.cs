@@ -96,12 +96,10 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var q in new[] { r.m_Type0, r.m_Type1 })
+                var q = r.m_Type0;
+                if (q != null && !q.IsAbstract && GetComponent(q) is null)
                 {
-                    if (q != null && !q.IsAbstract && GetComponent(q) is null)
-                    {
-                        AddComponent(q);
-                    }
+                    AddComponent(q);
                 }
             }
             if (componentType.Namespace == "UnityEngine.UI")
@@ -226,18 +224,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour && !c.destroyed)
                 {
                     Engine.Deliver(c, methodName, value);
-                }
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            SendMessage(methodName, value);
-            foreach (var k in tr.kids.ToArray())
-            {
-                if (k.go.self)
-                {
-                    k.go.BroadcastMessage(methodName, value);
                 }
             }
         }

@@ -85,8 +85,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, default, default);
 
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, default, default);
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, default, default);

@@ -6,28 +6,24 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
         public string name { get; }
-
-        public int buildIndex { get; }
     }
 
     public static class SceneManager
     {
         internal static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         internal static readonly List<string> BuildScenes = new List<string>();
-        internal static Scene active = new Scene("", -1);
+        internal static Scene active = new Scene("");
         internal static string pending;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
@@ -60,7 +56,7 @@ namespace UnityEngine.SceneManagement
         {
             Builders.Clear();
             BuildScenes.Clear();
-            active = new Scene("", -1);
+            active = new Scene("");
             pending = null;
         }
 
@@ -79,7 +75,7 @@ namespace UnityEngine.SceneManagement
                     Engine.DestroyNow(go);
                 }
             }
-            active = new Scene(name, BuildScenes.IndexOf(name));
+            active = new Scene(name);
             try
             {
                 if (Builders.TryGetValue(name, out var build))

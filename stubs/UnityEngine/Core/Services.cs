@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal static double now;
         internal static double fixedNow;
-        internal static double real;
         internal static float delta;
         internal static bool inFixed;
 
@@ -24,11 +23,9 @@ namespace UnityEngine
 
         public static int frameCount { get; internal set; }
 
-        public static float realtimeSinceStartup => (float)real;
-
         internal static void Clear()
         {
-            now = fixedNow = real = 0;
+            now = fixedNow = 0;
             delta = 0f;
             inFixed = false;
             fixedDeltaTime = 0.02f;
@@ -59,8 +56,6 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
 
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path) };
-
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
@@ -78,11 +73,7 @@ namespace UnityEngine
 
         public static void Log(object message) => Write("", message);
 
-        public static void Log(object message, Object context) => Write("", message);
-
         public static void LogWarning(object message) => Write("Warning: ", message);
-
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
 
         public static void LogError(object message) => Write("Error: ", message);
 
@@ -106,8 +97,6 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        public static bool isEditor => false;
-
         public static void Quit() => Player.QuitRequested = true;
 
         public static void OpenURL(string url) => Player.OpenedUrls.Add(url);
@@ -119,8 +108,6 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> NextDown = new HashSet<KeyCode>(), NextUp = new HashSet<KeyCode>();
 
         public static bool simulateMouseWithTouches { get; set; } = true;
-
-        public static bool GetKey(KeyCode key) => Held.Contains(key);
 
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
 
@@ -149,11 +136,9 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        Alpha1 = 49, Alpha2, Alpha3, Alpha4,
+        C = 99
     }
 }

@@ -69,10 +69,6 @@ namespace UnityEngine
 
         public Vector3 forward => Rot(rotation, new Vector3(0f, 0f, 1f));
 
-        public Vector3 right => Rot(rotation, new Vector3(1f, 0f, 0f));
-
-        public Vector3 up => Rot(rotation, new Vector3(0f, 1f, 0f));
-
         public Vector3 TransformPoint(Vector3 position)
         {
             var v = Rot(lr, new Vector3(position.x * ls.x, position.y * ls.y, position.z * ls.z));
@@ -87,11 +83,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => Rot(rotation, direction);
-
         public void Rotate(Vector3 eulers) => lr = Mul(lr, Quaternion.Euler(eulers));
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 
         public Transform parent
         {
@@ -174,8 +166,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public int GetSiblingIndex() => par is null ? 0 : Engine.Index(par.kids, this);
 
         public void SetSiblingIndex(int index)
         {

@@ -31,6 +31,5 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rect: x, y, width, height with the derived edges.
+// Stand-in for UnityEngine's Rect: x, y, width, height.
 using System;
 
 namespace UnityEngine
@@ -18,11 +18,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
 
         public override string ToString() => "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")";
     }

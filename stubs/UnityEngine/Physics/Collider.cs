@@ -9,12 +9,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
 
-        public PhysicMaterial sharedMaterial
-        {
-            get => material;
-            set => material = value;
-        }
-
         public Rigidbody attachedRigidbody
         {
             get
@@ -46,13 +40,12 @@ namespace UnityEngine
             return b;
         }
 
-        internal virtual bool RayHit(Ray ray, out float distance, out Vector3 normal)
+        internal virtual bool RayHit(Ray ray, out float distance)
         {
             Bounds b = bounds;
             Vector3 lo = b.min, hi = b.max;
             float tmin = 0f, tmax = float.PositiveInfinity;
             distance = 0f;
-            normal = Vector3.zero;
             if (b.Contains(ray.origin))
             {
                 return false;
@@ -68,17 +61,14 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d, side = -1f;
+                float t1 = (lo[i] - o) / d, t2 = (hi[i] - o) / d;
                 if (t1 > t2)
                 {
                     (t1, t2) = (t2, t1);
-                    side = 1f;
                 }
                 if (t1 > tmin)
                 {
                     tmin = t1;
-                    normal = Vector3.zero;
-                    normal[i] = side;
                 }
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax)
@@ -122,12 +112,11 @@ namespace UnityEngine
 
         public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * (2f * WorldRadius));
 
-        internal override bool RayHit(Ray ray, out float distance, out Vector3 normal)
+        internal override bool RayHit(Ray ray, out float distance)
         {
             Vector3 c = WorldCenter, oc = ray.origin - c;
             float r = WorldRadius, b = Vector3.Dot(oc, ray.direction), q = oc.sqrMagnitude - r * r, disc = b * b - q;
             distance = -b - (float)Math.Sqrt(Math.Max(disc, 0f));
-            normal = (ray.GetPoint(distance) - c).normalized;
             return q > 0f && disc >= 0f && distance >= 0f;
         }
 

@@ -7,13 +7,11 @@ namespace UnityEngine
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
         Collide = 2
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
         public static bool queriesHitTriggers = true;
@@ -41,9 +39,9 @@ namespace UnityEngine
             }
             foreach (Collider c in Candidates(layerMask, qti))
             {
-                if (c.RayHit(ray, out float d, out Vector3 n) && d <= maxDistance)
+                if (c.RayHit(ray, out float d) && d <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { point = ray.GetPoint(d), normal = n, distance = d, m_Collider = c });
+                    hits.Add(new RaycastHit { point = ray.GetPoint(d), distance = d, m_Collider = c });
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -57,19 +55,9 @@ namespace UnityEngine
             return hits.Count > 0;
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(ray, out _, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(new Ray(origin, direction), out _, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -7,23 +7,15 @@ namespace UnityEngine
     {
         Force = 0,
         Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
         FreezeRotationX = 16,
         FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotationZ = 64
     }
 
     public class Rigidbody : Component
@@ -33,7 +25,6 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public float mass { get; set; } = 1f;
         public RigidbodyConstraints constraints { get; set; }
 
@@ -68,32 +59,15 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
-
-        public PhysicMaterial()
-        {
-        }
-
-        public PhysicMaterial(string name)
-        {
-            this.name = name;
-        }
     }
 
     public class Collision
     {
-        public Collision(Collider other, Vector3 relativeVelocity = default)
+        public Collision(Collider other)
         {
             collider = other;
-            this.relativeVelocity = relativeVelocity;
         }
 
         public Collider collider { get; }
-        public Vector3 relativeVelocity { get; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's QualitySettings, SystemInfo, Cursor, CursorLockMode, SleepTimeout and RenderSettings: settable values with Unity's defaults.
+// Stand-in for UnityEngine's QualitySettings, SystemInfo, CursorLockMode, SleepTimeout and RenderSettings: settable values with Unity's defaults.
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -77,30 +77,12 @@ namespace UnityEngine
 
     public enum CursorLockMode
     {
-        None,
-        Locked,
-        Confined
-    }
-
-    public static class Cursor
-    {
-        static Cursor()
-        {
-            Player.Resetting += () =>
-            {
-                lockState = CursorLockMode.None;
-                visible = true;
-            };
-        }
-
-        public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
+        None
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class RenderSettings
@@ -113,13 +95,11 @@ namespace UnityEngine
 
         static void Defaults()
         {
-            fog = false;
             fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             fogStartDistance = 0f;
             fogEndDistance = 300f;
         }
 
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; }

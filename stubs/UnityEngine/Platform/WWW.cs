@@ -15,7 +15,6 @@ namespace UnityEngine
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
         byte[] data = new byte[0];
-        string failure;
         Texture2D decoded;
 
         public WWW(string url)
@@ -26,14 +25,9 @@ namespace UnityEngine
                 {
                     using var response = await client.GetAsync(url, cancel.Token);
                     data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-                    if (!response.IsSuccessStatusCode)
-                    {
-                        failure = (int)response.StatusCode + " " + response.ReasonPhrase;
-                    }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    failure = e.Message;
                 }
                 done = true;
             });
@@ -42,21 +36,6 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !done; }
-        }
-
-        public bool isDone
-        {
-            get { return done; }
-        }
-
-        public string error
-        {
-            get { return done ? failure : null; }
-        }
-
-        public byte[] bytes
-        {
-            get { return done ? data : new byte[0]; }
         }
 
         public string text

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         UsePlayerSettings = -1,
         VertexLit = 0,
-        Forward = 1,
         DeferredLighting = 2,
         DeferredShading = 3
     }
@@ -15,10 +14,7 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        SolidColor = 2
     }
 
     public class Camera : Behaviour

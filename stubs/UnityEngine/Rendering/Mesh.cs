@@ -6,8 +6,7 @@ namespace UnityEngine.Rendering
 {
     public enum IndexFormat
     {
-        UInt16 = 0,
-        UInt32 = 1
+        UInt16 = 0
     }
 }
 

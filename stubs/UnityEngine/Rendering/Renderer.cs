@@ -5,9 +5,6 @@ namespace UnityEngine
 {
     public enum SkinQuality
     {
-        Auto = 0,
-        Bone1 = 1,
-        Bone2 = 2,
         Bone4 = 4
     }
 
@@ -63,19 +60,6 @@ namespace UnityEngine
         {
             get => m_Materials.Length > 0 ? Own(0) : null;
             set => SetFirst(value);
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++)
-                {
-                    Own(i);
-                }
-                return (Material[])m_Materials.Clone();
-            }
-            set => sharedMaterials = value;
         }
 
         void SetFirst(Material m)
@@ -149,14 +133,7 @@ namespace UnityEngine
 
     public struct LOD
     {
-        public float screenRelativeTransitionHeight;
         public Renderer[] renderers;
-
-        public LOD(float screenRelativeTransitionHeight, Renderer[] renderers)
-        {
-            this.screenRelativeTransitionHeight = screenRelativeTransitionHeight;
-            this.renderers = renderers;
-        }
     }
 
     public class LODGroup : Component
@@ -164,10 +141,7 @@ namespace UnityEngine
         LOD[] m_LODs = new LOD[0];
 
         public bool enabled { get; set; } = true;
-        public int lodCount => m_LODs.Length;
 
         public LOD[] GetLODs() => (LOD[])m_LODs.Clone();
-
-        public void SetLODs(LOD[] lods) => m_LODs = (LOD[])lods.Clone();
     }
 }

@@ -7,15 +7,8 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
-        DXT1 = 10,
-        DXT5 = 12,
-        BGRA32 = 14,
-        RGBAHalf = 17,
-        RGBAFloat = 20
+        ARGB32 = 5
     }
 
     public class Texture : Object
@@ -147,11 +140,8 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth { get; set; }
-
         public RenderTexture(int width, int height, int depth)
         {
-            this.depth = depth;
             Allocate(width, height);
         }
     }

@@ -52,17 +52,5 @@ namespace UnityEngine.StandIn
             get { return SystemInfo.deviceUniqueIdentifier; }
             set { SystemInfo.deviceId = value; }
         }
-
-        public static string DeviceModel
-        {
-            get { return SystemInfo.deviceModel; }
-            set { SystemInfo.model = value; }
-        }
-
-        public static string OperatingSystem
-        {
-            get { return SystemInfo.operatingSystem; }
-            set { SystemInfo.os = value; }
-        }
     }
 }

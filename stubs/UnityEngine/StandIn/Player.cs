@@ -51,7 +51,6 @@ namespace UnityEngine.StandIn
             Input.BeginFrame();
             Time.frameCount++;
             Time.now += seconds;
-            Time.real += seconds;
             Time.delta = seconds;
             Engine.RunStarts();
             Time.inFixed = true;

@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
     }
 
     public class InputField : Selectable
