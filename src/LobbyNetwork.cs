@@ -12,7 +12,6 @@ public class LobbyNetwork : MonoBehaviour
 
     void Start()
     {
-        // The "(level)" prefix is cut off wherever the name is shown.
         PhotonNetwork.playerName = "(" + MoneyPanelScript.GetLevel() + ")" + PlayerPrefs.GetString("yourname", "Player");
         if (!PhotonNetwork.connected)
         {

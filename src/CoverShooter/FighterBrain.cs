@@ -7,9 +7,7 @@ namespace CoverShooter
         [Tooltip("How fast the bot turns toward a threat.")]
         public float TurnSpeed = 6;
 
-        public Actor Threat;
         public Vector3 ThreatPosition;
-        public Cover ThreatCover;
 
         private bool _hasThreat;
         private CharacterMotor _motor;
@@ -21,9 +19,7 @@ namespace CoverShooter
 
         public void setThreat(Actor threat, Vector3 position, Cover cover)
         {
-            Threat = threat;
             ThreatPosition = position;
-            ThreatCover = cover;
             _hasThreat = true;
         }
 

@@ -18,14 +18,8 @@ namespace CoverShooter
         [Tooltip("Height of the pivot above the target's feet.")]
         public float Height = 1.8f;
 
-        [SerializeField]
-        private float _vertical = 10;
-
-        public float Vertical
-        {
-            get { return _vertical; }
-            set { _vertical = Mathf.Clamp(value, -90, 90); }
-        }
+        [Tooltip("Pitch of the camera in degrees.")]
+        public float Vertical = 10;
 
         void LateUpdate()
         {

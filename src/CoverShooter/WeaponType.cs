@@ -3,8 +3,6 @@ namespace CoverShooter
     public enum WeaponType
     {
         Pistol,
-        Rifle,
-        Tool,
         ChainSaw,
         Medkit
     }

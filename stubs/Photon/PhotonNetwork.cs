@@ -72,7 +72,7 @@ public static partial class PhotonNetwork
             }
             if (value && (online || connecting))
             {
-                Debug.LogError("Can't start OFFLINE mode while connected!");
+                Debug.LogError("offline mode refused: still connected");
                 return;
             }
             offline = value;
@@ -108,7 +108,7 @@ public static partial class PhotonNetwork
     {
         if (offline || online || connecting)
         {
-            Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'.");
+            Debug.LogWarning("connect refused: already connected or connecting");
             return false;
         }
         connecting = true;
@@ -138,7 +138,7 @@ public static partial class PhotonNetwork
     {
         if (!online || current != null)
         {
-            Debug.LogError("JoinLobby() failed. Client is not on the Master Server.");
+            Debug.LogError("lobby join refused: not connected or in a room");
             return false;
         }
         if (lobby || lobbyPending)
@@ -170,7 +170,7 @@ public static partial class PhotonNetwork
         {
             if (current != null)
             {
-                Debug.LogError("CreateRoom failed. In offline mode you still have to leave a room to enter another.");
+                Debug.LogError("offline room refused: already in a room");
                 return false;
             }
             EnterOffline(roomName, roomOptions, true);
@@ -201,7 +201,7 @@ public static partial class PhotonNetwork
         {
             if (current != null)
             {
-                Debug.LogError("JoinRandomRoom failed. In offline mode you still have to leave a room to enter another.");
+                Debug.LogError("offline room refused: already in a room");
                 return false;
             }
             EnterOffline("offline room", null, true);
@@ -232,7 +232,7 @@ public static partial class PhotonNetwork
         {
             if (current != null)
             {
-                Debug.LogError("JoinRoom failed. In offline mode you still have to leave a room to enter another.");
+                Debug.LogError("offline room refused: already in a room");
                 return false;
             }
             EnterOffline(roomName, null, true);
@@ -271,7 +271,7 @@ public static partial class PhotonNetwork
         {
             return true;
         }
-        Debug.LogError(operation + " failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
+        Debug.LogError(operation + " refused: not connected, busy or in a room");
         return false;
     }
 
@@ -348,7 +348,7 @@ public static partial class PhotonNetwork
     {
         if (current == null)
         {
-            Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one.");
+            Debug.LogWarning("leave refused: not in a room");
             return false;
         }
         if (offline)
@@ -400,19 +400,19 @@ public static partial class PhotonNetwork
     {
         if (current == null)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + (connected ? "JoinedLobby" : "Disconnected"));
+            Debug.LogError("no room to spawn " + prefabName + " in");
             return null;
         }
         var prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
+            Debug.LogError("no resource named " + prefabName);
             return null;
         }
         var views = prefab.GetComponentsInChildren<PhotonView>(true);
         if (views.Length == 0)
         {
-            Debug.LogError("PhotonNetwork.Instantiate() can only instantiate objects with a PhotonView component. This prefab does not have one: " + prefabName);
+            Debug.LogError(prefabName + " has no PhotonView");
             return null;
         }
         // The clone copies the template's fields before any Awake runs, so instantiationData is readable in Awake.
@@ -441,7 +441,7 @@ public static partial class PhotonNetwork
     {
         if (targetView == null)
         {
-            Debug.LogError("Destroy(targetPhotonView) failed, cause targetPhotonView is null.");
+            Debug.LogError("destroy: no view given");
             return;
         }
         UnityEngine.Object.Destroy(targetView.gameObject);
@@ -451,7 +451,7 @@ public static partial class PhotonNetwork
     {
         if (targetGo == null)
         {
-            Debug.LogError("Destroy(targetGo) failed, cause targetGo is null.");
+            Debug.LogError("destroy: no object given");
             return;
         }
         UnityEngine.Object.Destroy(targetGo);

@@ -26,7 +26,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
     {
         if (PhotonNetwork.room == null)
         {
-            Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+            Debug.LogWarning("RPC " + methodName + " dropped: not in a room");
             return;
         }
         if (target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered || (target == PhotonTargets.MasterClient && !PhotonNetwork.isMasterClient))
@@ -81,7 +81,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
         }
         if (!found)
         {
-            Debug.LogError("PhotonView with ID " + viewID + " has no method \"" + methodName + "\" marked with the [PunRPC](C#) or @PunRPC(JS) property! Args: " + args.Length);
+            Debug.LogError("view " + viewID + ": no RPC method " + methodName + " taking " + args.Length + " arguments");
         }
     }
 

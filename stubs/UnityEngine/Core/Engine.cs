@@ -118,7 +118,7 @@ namespace UnityEngine
                     return (IEnumerator)m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, value == null ? null : new[] { value }, null);
                 }
             }
-            Debug.LogError("Coroutine '" + name + "' couldn't be started!");
+            Debug.LogError("no coroutine named " + name);
             return null;
         }
 
@@ -386,7 +386,7 @@ namespace UnityEngine
             var go = mb.go;
             if (mb.destroyed || go is null || !go.live || go.dying || !go.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+                Debug.LogError("coroutine not started: " + mb.name + " is inactive");
                 return null;
             }
             var co = new Coroutine { owner = mb };
