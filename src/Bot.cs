@@ -373,6 +373,7 @@ public class Bot : MonoBehaviour {
             if (photonView.isMine) {
                 foreach (Transform doortr in ingameManager.closedDoors) {
                     if (Vector3.Distance(doortr.position, transform.position) < 3.5) {
+                        doortr.GetComponent<DoorScript>().ChangeState();
                         break;
                     }
                 }

@@ -79,7 +79,7 @@ public class DailyItem : MonoBehaviour
         {
             if(!SaveSystem.HasKey("char"+3)){
                 SaveSystem.SetInt("char" + 3, 1);
-                ClothItem.RefreshItems();
+                CharacterItem.RefreshItems();
             }else
             MoneyPanelScript.AddMoney(mReward, 0);
         }

@@ -208,6 +208,7 @@ namespace CoverShooter
             }
             if (GameModes.Breadinfection || GameModes.BreadinfectionParty)
                 addWard = false;
+            SendMessage("OnDead");
             if (!addWard) {
                 if (IngameManager.instance.DeathTimes.ContainsKey(_motor.GetMyID()))
                 {
@@ -219,8 +220,6 @@ namespace CoverShooter
                 }
                 FindObjectOfType<PlayerCounterGui>().Del(_motor.GetMyID());
             }
-
-            SendMessage("OnDead");
 
             if (_motor.CurrentWeapon - 1 >= 0)
             {

@@ -319,6 +319,7 @@ namespace CoverShooter
             else if (id == reviveEmoji + 1)
             {
                 Falling = true;
+                GetComponent<Rigidbody>().isKinematic = false;
                 _fallStart = Time.time;
                 if (manager)
                 {

@@ -29,6 +29,7 @@ public abstract class HostTest : IDisposable
     public virtual void Dispose()
     {
         Player.Reset();
+        PlayerPrefs.DeleteAll();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
 

@@ -65,6 +65,9 @@ public class MatchTests : MatchHost
         Assert.False(Me.HorseStart);
         Assert.True(Me.Falling);
         Assert.Contains(Me.GetMyID(), IM.Jumped);
+        var body = Me.GetComponent<Rigidbody>();
+        Assert.False(body.isKinematic);
+        Assert.NotEqual(Vector3.zero, body.velocity);
         Me.SendMessage("OnCollisionStay", new Collision(Ground.GetComponent<Collider>()));
         Player.Run(2.5f);
         Assert.True(Me.Parachute);
@@ -240,6 +243,16 @@ public class MatchTests : MatchHost
         Assert.True(Counter.win);
         Assert.Equal("Player1 Disconnected", FeedTop);
         Player.Run(6);
+        Assert.True(EndScreen.activeSelf);
+        Assert.Equal(1, SaveSystem.GetInt("multirecord"));
+        Player.Reset();
+        Online(5, 1);
+        for (int death = 0; death < 2; death++)
+        {
+            Hit(Me, 200, -1);
+            Player.Run(5.5f);
+        }
+        Assert.False(Counter.win);
         Assert.True(EndScreen.activeSelf);
         Assert.Equal(1, SaveSystem.GetInt("multirecord"));
         NoErrors();

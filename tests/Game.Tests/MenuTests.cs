@@ -245,13 +245,25 @@ public class MenuTests : HostTest
         m.HideShopItem();
         Assert.True(m.CurrentCharacter.activeSelf);
         Assert.False(show.gameObject.activeSelf);
-        Player.AddResource("MPlayer1", Player.Prefab("MPlayer1"));
-        m.CurrentShopType = MenuScript.ShopType.Character;
-        m.ShowShopItem(1);
-        Assert.Equal((0, "MPlayer1(Clone)"), (SaveSystem.GetInt("Character"), m.CurrentCharacter.name));
-        m.SetShopItem(1);
-        Assert.Equal(1, SaveSystem.GetInt("Character"));
+        Player.AddResource("MPlayer2", Player.Prefab("MPlayer2"));
+        SaveSystem.SetInt("char2", 1);
+        var character = CharacterEntry(2, 200, m.transform.Find("Shop"));
+        Player.Step();
+        character.Press();
+        Assert.False(m.Donthaveenught.activeSelf);
+        Assert.True(character.Selected.activeSelf);
+        Assert.Equal((2, "MPlayer2(Clone)"), (SaveSystem.GetInt("Character"), m.CurrentCharacter.name));
         NoErrors();
+    }
+
+    static CharacterItem CharacterEntry(int id, int cost, Transform tab = null)
+    {
+        var ch = Add<CharacterItem>("Char" + id, tab);
+        ch.Selected = Obj("Selected", ch.transform);
+        ch.Cost = Label("Cost", ch.transform);
+        ch.id = id;
+        ch.cost = cost;
+        return Activate(ch);
     }
 
     [Fact]
@@ -341,14 +353,8 @@ public class MenuTests : HostTest
     public void M5_Day7_UnlocksCharacter3InsteadOfMoney()
     {
         SaveSystem.SetInt("Daily", 7);
-        var m = Activate(Menu());
-        m.CurrentShopType = MenuScript.ShopType.Character;
-        var ch = Add<ClothItem>("Char3");
-        ch.Selected = Obj("Selected", ch.transform);
-        ch.Cost = Label("Cost", ch.transform);
-        ch.id = 3;
-        ch.cost = 500;
-        Activate(ch);
+        Activate(Menu());
+        var ch = CharacterEntry(3, 500);
         var day = Day(7, 70);
         Player.Step();
         Assert.True(ch.Cost.gameObject.activeSelf);

@@ -268,6 +268,10 @@ public class WorldTests : HostTest
         Assert.Equal("波数: 1\t 僵尸: 30", gui.TimeText.text);
         var bot = bm.Bots[0];
         Vector3 b = bot.transform.position;
+        var door = Add<DoorScript>("House");
+        Obj("Door", door.transform).SetActive(true);
+        door.transform.position = bm.Bots[1].transform.position + Vector3.right * 3;
+        Activate(door);
         Assert.All(IngameManager.instance.CharacterMotors, m => Assert.True(Vector3.Distance(m.transform.position, b) >= 40));
         var near = Vector3.Distance(b, me.transform.position) < Vector3.Distance(b, mate.transform.position) ? me : mate;
         Assert.Equal(near.transform.position, bot.GetComponent<NavMeshAgent>().path.corners[1]);
@@ -289,6 +293,7 @@ public class WorldTests : HostTest
         Assert.Equal("波数: 1\t 僵尸: 29", gui.TimeText.text);
         Player.Run(4);
         Assert.False(bot);
+        Assert.True(door.isOpen);
         Assert.False(IngameManager.instance.CharacterOwners.ContainsKey(id));
         Assert.Equal(20, bm.Bots.Count);
         for (int i = 0; i < 40 && bm.Bots.Count + bm.waveBots > 0; i++)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: values kept for the process, written by Save() to a file in Application.persistentDataPath.
+// Stand-in for UnityEngine.PlayerPrefs: values kept for the process, written by Save() and at process exit to a file in Application.persistentDataPath.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -9,6 +9,18 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> data;
+
+        static PlayerPrefs()
+        {
+            // The engine writes the values when the application quits; here, when the process ends.
+            System.AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                if (data != null && data.Count > 0)
+                {
+                    Save();
+                }
+            };
+        }
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
