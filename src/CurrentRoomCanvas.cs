@@ -92,6 +92,7 @@ public class CurrentRoomCanvas : MonoBehaviour
 		if (PhotonNetwork.isMasterClient && !started)
 		{
 			started = true;
+			LoadingCanvas.Show();
 			// Close the room before loading so nobody joins a started match.
 			PhotonNetwork.room.IsVisible = false;
 			PhotonNetwork.room.IsOpen = false;

@@ -303,13 +303,19 @@ public static partial class PhotonNetwork
         Send("OnJoinedRoom");
     }
 
-    static void Enter(Room r, bool created)
+    static int NextId(Room r)
     {
         int id = 1;
         foreach (var p in r.players)
         {
             id = Math.Max(id, p.ID + 1);
         }
+        return id;
+    }
+
+    static void Enter(Room r, bool created)
+    {
+        int id = NextId(r);
         local.ID = id;
         r.players.Add(local);
         if (created || r.players.Count == 1)

@@ -22,6 +22,14 @@ public static partial class PhotonNetwork
             return r;
         }
 
+        public static PhotonPlayer AddPlayer(string nickName)
+        {
+            var player = new PhotonPlayer(NextId(current), nickName, false);
+            current.players.Add(player);
+            Send("OnPhotonPlayerConnected", player);
+            return player;
+        }
+
         public static void RemovePlayer(int id)
         {
             var r = current;

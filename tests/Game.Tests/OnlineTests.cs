@@ -61,16 +61,17 @@ public class OnlineTests : HostTest
         return create;
     }
 
-    static CurrentRoomCanvas RoomScreen(int players)
+    // The Lobby scene's room screen, inactive until a join, and its player list beside it.
+    static CurrentRoomCanvas RoomScreen()
     {
         var screen = Add<CurrentRoomCanvas>("Room");
         Set(screen, "playerHeader", Label("Header"));
-        var list = Obj("Players").transform;
-        for (int i = 0; i < players; i++)
-        {
-            Obj("P", list);
-        }
-        Set(screen, "TransformPLG", list);
+        var list = Add<PlayerLayoutGroup>("Players");
+        var row = Player.Prefab("Row");
+        row.AddComponent<Text>();
+        Set(list, "roomScreen", screen.gameObject);
+        Set(list, "playerRow", row);
+        Set(screen, "TransformPLG", Activate(list).transform);
         var start = Btn("Start");
         start.onClick.AddListener(screen.OnClickStartSync);
         screen.StartText = Label("StartText", start.transform);
@@ -83,7 +84,7 @@ public class OnlineTests : HostTest
         Set(screen, "SetGameTime", setTime);
         screen.RoomName = Label("RoomName");
         screen.StartIsAvailable = Obj("StartAvailable");
-        return Activate(screen);
+        return screen;
     }
 
     static DiffButton Diff(int id, int cost)
@@ -347,8 +348,8 @@ public class OnlineTests : HostTest
     {
         Player.SetBuildScenes("Menu", "Lobby");
         Player.RegisterScene("Menu", () => Menu());
+        RoomScreen();
         var lobby = Lobby();
-        RoomScreen(1);
         PhotonNetwork.StandInServer.DropConnection();
         Assert.Equal("连接失败!\n请检查您的网络连接!", lobby.Failed.text);
         Player.Step();
@@ -364,29 +365,35 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L2_RoomScreen_CountsDownFromThePlayersAndStartsOnce()
+    public void L2_RoomScreen_ShownOnTheJoinListsThePlayersCountsDownAndStartsOnce()
     {
         int loads = 0;
         Player.RegisterScene("Western", () => loads++);
+        var overlay = Obj("Overlay", Activate(Add<LoadingCanvas>("LoadingCanvas")).transform);
+        var screen = RoomScreen();
         Lobby();
         var room = PhotonNetwork.room;
-        var screen = RoomScreen(2);
+        Assert.True(screen.gameObject.activeSelf);
         Assert.Equal("房间名称: " + room.Name, screen.RoomName.text);
         Assert.False(screen.StartButton.interactable);
-        Player.Run(1.1f);
+        var bob = PhotonNetwork.StandInServer.AddPlayer("(3)Bob");
+        Player.Run(1f);
+        var list = (Transform)Get(screen, "TransformPLG");
+        Assert.Equal(new[] { "Player", "Bob" }, list.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
         Assert.Equal("等待更多玩家 (3:24)", screen.StartText.text);
         Assert.Equal(screen.StartText.text, screen.StartText2.text);
         Assert.Equal("玩家(2):", T(screen, "playerHeader").text);
         Assert.Equal("游戏时间: 6 分钟", T(screen, "GameTimeText").text);
         Assert.Equal(6, room.CustomProperties["GameTime"]);
 
-        var list = (Transform)Get(screen, "TransformPLG");
-        UnityEngine.Object.Destroy(list.GetChild(1).gameObject);
+        PhotonNetwork.StandInServer.RemovePlayer(bob.ID);
         Player.Run(210f);
         Assert.Equal("开始游戏", screen.StartText.text);
-        Assert.True(room.IsOpen);
-        Obj("P", list);
+        Assert.Equal("玩家(1):", T(screen, "playerHeader").text);
+        Assert.True(room.IsOpen && !overlay.activeSelf);
+        PhotonNetwork.StandInServer.AddPlayer("(2)Cy");
         Player.Run(2f);
+        Assert.True(overlay.activeSelf);
         Assert.False(room.IsOpen || room.IsVisible);
         Assert.Equal("Western", Scene());
         Assert.Equal(1, loads);
@@ -397,12 +404,12 @@ public class OnlineTests : HostTest
     public void L2_HiddenRoom_TheMasterStartsWithTheButton()
     {
         Player.RegisterScene("Western", () => { });
+        var screen = RoomScreen();
         var lobby = Lobby(false);
         Assert.Null(PhotonNetwork.room);
         lobby.OnClick_CreatePrivateRoom();
         Player.Run(0.1f);
         Assert.StartsWith("房间", PhotonNetwork.room.Name);
-        var screen = RoomScreen(1);
         Assert.Equal("开始", screen.StartText.text);
         Assert.Equal("Invite friends", T(screen, "TipText").text);
         Assert.True(G(screen, "SetGameTime").activeSelf);
@@ -452,21 +459,21 @@ public class OnlineTests : HostTest
         prefab.AddComponent<PhotonView>();
         prefab.AddComponent<CharacterMotor>();
         Player.AddResource("Player2", prefab);
-        Lobby();
         var manager = Add<IngameManager>("IngameManager");
         manager.isLobby = true;
         manager.ShowWhenJump = new GameObject[0];
         manager.Camera = Activate(Add<ThirdPersonCamera>("Camera"));
         Activate(manager);
-        var spawner = Add<LobbyScript>("Spawner");
+        var spawner = Add<LobbyScript>("Spawner", RoomScreen().transform);
+        spawner.gameObject.SetActive(true);
         var points = new[] { new Vector3(10, 0, 0), new Vector3(0, 0, 10) }.Select(p => { var t = new GameObject("Spawn").transform; t.position = p; return t; }).ToArray();
         Set(spawner, "SpawnPoints", points);
-        Activate(spawner);
         var map = Add<LobbyMiniMap>("MiniMap");
         var arrow = new GameObject("Arrow").transform;
         Set(map, "Arrow", arrow);
         Activate(map);
-        Player.Run(0.1f);
+        Assert.Null(manager.Camera.Target);
+        Lobby();
 
         var player = manager.Camera.Target;
         Assert.Equal("Player2(Clone)", player.name);
@@ -492,14 +499,12 @@ public class OnlineTests : HostTest
         {
             Keep();
             Activate(Add<Loading>("Loading")).loadname = "Western";
-            Obj("Overlay", Activate(Add<LoadingCanvas>("LoadingCanvas")).transform);
         });
         Player.RegisterScene("Western", () =>
         {
             Keep();
             Activate(Add<SceneLoaded>("SceneLoaded"));
         });
-        LoadingCanvas.Show();
         Lobby();
         var network = Add<PlayerNetwork>("PlayerNetwork");
         network.gameObject.AddComponent<PhotonView>();
@@ -508,8 +513,6 @@ public class OnlineTests : HostTest
 
         SceneManager.LoadScene("Loading");
         Player.Step();
-        LoadingCanvas.Show();
-        Assert.True(GameObject.Find("LoadingCanvas").transform.GetChild(0).gameObject.activeSelf);
         Player.Run(1.9f);
         Assert.Equal("Loading", Scene());
         Player.Run(0.2f);
