@@ -311,8 +311,10 @@ public class Bot : MonoBehaviour {
         smoke.localScale = transform.localScale;
         smoke.gameObject.SetActive(false);
         smoke.gameObject.SetActive(true);
-        photonView.TransferOwnership(PhotonNetwork.player);
-        PhotonNetwork.Destroy(photonView);
+        if (photonView.isMine) {
+            photonView.TransferOwnership(PhotonNetwork.player);
+            PhotonNetwork.Destroy(photonView);
+        }
     }
 
     //call OnHit function
@@ -329,7 +331,9 @@ public class Bot : MonoBehaviour {
             }
         }
         if (Health <= 0 && isAlive) {
-            photonView.RPC("OnDeadPhoton", PhotonTargets.AllBuffered, hitpoint, AttackerOwnerId);
+            if (photonView.isMine) {
+                photonView.RPC("OnDeadPhoton", PhotonTargets.AllBuffered, hitpoint, AttackerOwnerId);
+            }
             int myid = -1;
             if (CharacterMotor.myPlayer) {
                 myid = CharacterMotor.myPlayer.GetMyID();

@@ -221,7 +221,7 @@ public class BotManager : MonoBehaviour {
     
     IEnumerator Timer() {
         while (true) {
-            if (PhotonNetwork.isMasterClient && Bots.Count <= 0 && inWave) {
+            if (PhotonNetwork.isMasterClient && Bots.Count <= 0 && waveBots <= 0 && inWave) {
                 if (inBossFight) {
                     photonView.RPC("StartWave", PhotonTargets.All, ++wave, PhotonNetwork.ServerTimestamp);
                 } else {
@@ -298,14 +298,19 @@ public class BotManager : MonoBehaviour {
     {
         int type = (int)objs[0];
         Vector3 point;
+        bool found;
         int cmCount = ingameManager.CharacterMotors.Count;
         if (cmCount > 0)
         {
-            RandomPoint(ingameManager.CharacterMotors[Random.Range(0, cmCount)].transform.position, 50f, out point, 40f);
+            found = RandomPoint(ingameManager.CharacterMotors[Random.Range(0, cmCount)].transform.position, 50f, out point, 40f);
         }
         else
         {
-            RandomPoint(transform.position, 1000f, out point);
+            found = RandomPoint(transform.position, 1000f, out point);
+        }
+        if (!found)
+        {
+            return;
         }
 
         Vector3 lookDirection = new Vector3(0, point.y, 0) - point;
@@ -355,13 +360,15 @@ public class BotManager : MonoBehaviour {
                                 //设置修正量
                                 fDistance = rad1 + rad2 - Mathf.Sqrt((ballpos.x - targetpos.x) * (ballpos.x - targetpos.x) + (ballpos.z - targetpos.z) * (ballpos.z - targetpos.z));
 
+                                Vector3 push = (ballpos - targetpos) * fDistance;
+
                                 //ball向外扩散
-                                ballpos.x += (ballpos.x - targetpos.x) * fDistance;
-                                ballpos.z += (ballpos.z - targetpos.z) * fDistance;
+                                ballpos.x += push.x;
+                                ballpos.z += push.z;
 
                                 //target向外扩散
-                                targetpos.x -= (ballpos.x - targetpos.x) * fDistance;
-                                targetpos.z -= (ballpos.z - targetpos.z) * fDistance;
+                                targetpos.x -= push.x;
+                                targetpos.z -= push.z;
 
                                 //修改坐标
                                 ball.position = ballpos;

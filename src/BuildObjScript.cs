@@ -47,7 +47,7 @@ public class BuildObjScript : MonoBehaviour {
         if (AttackerOwnerId == PhotonNetwork.player.ID) {
             GuiManager.instance.ShowTreeHealth(Health / maxHealth, Block, Block.position, false, false);
         }
-        if (Health < 0f)
+        if (Health <= 0f)
         {
             PhotonView pView = GetComponent<PhotonView>();
             pView.TransferOwnership(PhotonNetwork.player);

@@ -346,12 +346,12 @@ public class BuildSystem : MonoBehaviour
             //if van felyBentSelected object
             if (editCollided)
             {
-                // The old networked piece is shown again and then destroyed over the network.
-                // Ownership is taken first so this client is allowed to destroy it.
+                // The old networked piece is left out of the connection check below. It is
+                // destroyed over the network only when the edited piece replaces it; ownership is
+                // taken first so this client is allowed to destroy it.
                 editCollided.SetActive(true);
                 PhotonView PV = editCollided.GetComponent<PhotonView>();
-                PV.TransferOwnership(PhotonNetwork.player);
-                PhotonNetwork.Destroy(PV);
+                string editTag = editCollided.tag;
                 editCollided.tag = "Player";
 
                 // A throwaway preview is spawned at the edit spot to check that the edited shape
@@ -370,7 +370,18 @@ public class BuildSystem : MonoBehaviour
 
                 if (EditSuccess)
                 {
+                    PV.TransferOwnership(PhotonNetwork.player);
+                    PhotonNetwork.Destroy(PV);
                     SpawnObject(selectedObject, RotationId[selectedObject], VariationID[selectedObject], EditObjectPos, newRot);
+                }
+                else
+                {
+                    // The piece stays as it was: it is shown again under its own tag.
+                    editCollided.tag = editTag;
+                    foreach (MeshRenderer meshRenderer in editCollided.GetComponentsInChildren<MeshRenderer>())
+                    {
+                        meshRenderer.enabled = true;
+                    }
                 }
 
                 Destroy(Tmp.gameObject);
@@ -424,7 +435,7 @@ public class BuildSystem : MonoBehaviour
 
         if (state)//On
         {
-            Grid = PosToGrid(CoverShooter.CharacterMotor.myPlayerT.position + posOffset);
+            NewGrid = PosToGrid(CoverShooter.CharacterMotor.myPlayerT.position + posOffset);
 
             SpawnFakeObjects();
             FakeColor(false);

@@ -16,7 +16,7 @@ public class ChatScript : MonoBehaviour {
 	[PunRPC]
     public void ReceiveMessage(string text){
 		if (text.Contains("|")) {
-			text = text.Substring(text.IndexOf("|") + 2);
+			text = text.Substring(System.Math.Min(text.IndexOf("|") + 2, text.Length));
 		}
         GameObject LastText = Instantiate(MessageText, MessageText.transform.parent);
         LastText.SetActive(true);

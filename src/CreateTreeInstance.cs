@@ -36,7 +36,7 @@ public class CreateTreeInstance : MonoBehaviour
             position += terrain.GetPosition();
 
 
-            GameObject add = Instantiate<GameObject>(prefabs[instance.prototypeIndex], position, Quaternion.Euler(0, instance.rotation, 0));
+            GameObject add = Instantiate<GameObject>(prefabs[instance.prototypeIndex], position, Quaternion.Euler(0, instance.rotation * Mathf.Rad2Deg, 0));
 
 
             Vector3 scale = add.transform.localScale;

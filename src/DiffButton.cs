@@ -58,7 +58,7 @@ public class DiffButton : MonoBehaviour {
         if (list.Count > 0) {
             Debug.LogError("fe" + list.Count);
             PlayerLeaderboardEntry entry = list[0];
-            onlineWeek.text = (!string.IsNullOrEmpty(entry.DisplayName) ? "玩家" + UnityEngine.Random.Range(1, 9999) : entry.PlayFabId) + "\n" + entry.StatValue + " 只";
+            onlineWeek.text = (!string.IsNullOrEmpty(entry.DisplayName) ? entry.DisplayName : "玩家" + UnityEngine.Random.Range(1, 9999)) + "\n" + entry.StatValue + " 只";
             PlayerPrefs.SetString("stored_" + pfrecord + id,onlineWeek.text);
         }
         else {

@@ -133,7 +133,7 @@ public class HorseScript : MonoBehaviour
 			}
 			audioSource.Play();
 		}
-		Arrow.localRotation = Quaternion.Euler(Vertical - 90, -2, 0);
+		Arrow.localRotation = Quaternion.Euler(Vertical - 90 + 20, -2, 0);
 		Rigidbody r = Target.GetComponent<Rigidbody>();
 		r.angularVelocity = new Vector3(1, 0, 0);
 		// The launch direction is taken from Arrow.forward before the arrow is destroyed on the

@@ -286,7 +286,7 @@ public class IngameManager : MonoBehaviour
     public void JumpBtnPress()
     {
         JumpButton.SetActive(false);
-        if (!DebugMode)
+        if (!DebugMode && myPlayer)
         {
             // The jump launches the player along their facing, with the camera's vertical angle,
             // at force 2000.
@@ -339,7 +339,11 @@ public class IngameManager : MonoBehaviour
             Camera.isKillCam = true;
             KillCamDisp.SetActive(true);
             KillCamDisp.GetComponent<Text>().text = KillCamCharacter.PlayerName;
-            StartCoroutine(AliveCheck());
+            if (aliveCheck != null)
+            {
+                StopCoroutine(aliveCheck);
+            }
+            aliveCheck = StartCoroutine(AliveCheck());
             HealthGui.characterHealth = KillCamCharacter.GetComponent<CharacterHealth>();
             EndScreenGui esg = FindObjectOfType<EndScreenGui>();
             if (esg)
@@ -393,6 +397,7 @@ public class IngameManager : MonoBehaviour
         }
     }
 
+    Coroutine aliveCheck;
     IEnumerator AliveCheck()
     {
         while(true)
@@ -407,7 +412,7 @@ public class IngameManager : MonoBehaviour
 
     /// <summary>
     /// Steps forward through CharacterMotors with wraparound, skipping the current target. With no
-    /// current target idx is -1, so the search starts at index 0.
+    /// current target idx is -1, so the search runs from index 0 to the last.
     /// </summary>
     public void NextCam()
     {
@@ -421,7 +426,7 @@ public class IngameManager : MonoBehaviour
             }
         }
         KillCamCharacter = null;
-        for (int i = 1; i < CharacterMotors.Count; i++)
+        for (int i = 1; i < CharacterMotors.Count + (idx < 0 ? 1 : 0); i++)
         {
             int idx2 = idx + i;
             if (idx2 > CharacterMotors.Count - 1) idx2 -= CharacterMotors.Count;
@@ -440,7 +445,7 @@ public class IngameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Mirror of NextCam, stepping backwards. From idx -1 the first index tried wraps to Count - 2.
+    /// Mirror of NextCam, stepping backwards. From idx -1 the first index tried wraps to Count - 1.
     /// </summary>
     public void PrevCam()
     {
@@ -454,7 +459,7 @@ public class IngameManager : MonoBehaviour
             }
         }
         KillCamCharacter = null;
-        for (int i = 1; i < CharacterMotors.Count; i++)
+        for (int i = idx < 0 ? 0 : 1; i < CharacterMotors.Count; i++)
         {
             int idx2 = idx - i;
             if (idx2 < 0) idx2 += CharacterMotors.Count;
@@ -852,7 +857,10 @@ public class IngameManager : MonoBehaviour
                         JumpBtnPress();
                     }
                     playerCounterGui.win = true;
-                    CharacterMotor.myPlayerT.GetComponent<ResetOnDeath>().OnDead();
+                    if (CharacterMotor.myPlayerT)
+                    {
+                        CharacterMotor.myPlayerT.GetComponent<ResetOnDeath>().OnDead();
+                    }
                 }
             }
         }
@@ -1097,6 +1105,7 @@ public class IngameManager : MonoBehaviour
             if (bestWeap)
             {
                 bestTarget = null;
+                closestDistanceSqr = Mathf.Infinity;
                 for (int j = 0; j < PickUpWeapons.Count; j++)
                 {
                     dis = Vector3.Distance(PickUpWeapons[j].position, pos);
@@ -1104,13 +1113,13 @@ public class IngameManager : MonoBehaviour
                     {
                         closestDistanceSqr = dis;
                         bestTarget = PickUpWeapons[j];
-                        used.Add(j);
                     }
                 }
                 if (bestTarget == null)
                 {
                     return vOut;
                 }
+                used.Add(PickUpWeapons.IndexOf(bestTarget));
             }
             else
             {

@@ -150,7 +150,9 @@ public class LodScript : MonoBehaviour
         {
             // Quality levels 0 and 1 skip level 0 entirely. Higher levels push the second-to-last
             // threshold out, for example 4000 times 3 gives 12000 at levels 4 and 5.
-            int level = QualitySettings.GetQualityLevel();
+            // Only the first enable scales the threshold, so re-enabling does not grow it again.
+            int level = qualityApplied ? -1 : QualitySettings.GetQualityLevel();
+            qualityApplied = true;
 
             switch (level)
             {
@@ -288,6 +290,18 @@ public class LodScript : MonoBehaviour
     }
 
     static bool waiting = false;
+    bool waitingHere;
+    bool qualityApplied;
+
+    // An instance disabled or destroyed during its load releases the shared flag for the others.
+    void OnDisable()
+    {
+        if (waitingHere)
+        {
+            waiting = waitingHere = false;
+        }
+    }
+
     /// <summary>
     /// Loads each level from Resources on demand. LodIndex is set before the load finishes, so a
     /// level already being fetched is not requested again.
@@ -318,12 +332,12 @@ public class LodScript : MonoBehaviour
                             yield return w0;
                         }
 
-                        waiting = true;
+                        waiting = waitingHere = true;
                         while (!rr.isDone)
                         {
                             yield return w0;
                         }
-                        waiting = false;
+                        waiting = waitingHere = false;
                         meshFilter.sharedMesh = ((GameObject)rr.asset).GetComponentInChildren<MeshFilter>().sharedMesh;
                         // Called after every swap to drop the mesh that was just replaced. This is
                         // expensive and happens once per level change.

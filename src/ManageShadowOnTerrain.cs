@@ -145,8 +145,6 @@ public class ManageShadowOnTerrain : MonoBehaviour
             float minZ = poly[0].z;
             float maxZ = minZ;
 
-            Color c = texture.GetPixel(Mathf.RoundToInt((minX - terrainpos.x) * sx * widthScale), Mathf.RoundToInt((minZ - terrainpos.z) * heightScale));
-
             for (int j=1; j< poly.Length; j++)
             {
                 float v = poly[j].x;
@@ -161,6 +159,8 @@ public class ManageShadowOnTerrain : MonoBehaviour
                 if (maxZ < v)
                     maxZ = v;
             }
+
+            Color c = texture.GetPixel(Mathf.RoundToInt((minX - terrainpos.x) * sx * widthScale), Mathf.RoundToInt((minZ - terrainpos.z) * heightScale));
 
             maxX= Mathf.RoundToInt((maxX - terrainpos.x) * widthScale);
             maxZ= Mathf.RoundToInt((maxZ - terrainpos.z) * heightScale);

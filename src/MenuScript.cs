@@ -88,7 +88,7 @@ public class MenuScript : MonoBehaviour
         CurrentCharacter.transform.position = Vector3.zero;
         CurrentCharacter.transform.rotation = Quaternion.Euler(0, 137.5f, 0);
 
-        aoc = new AnimatorOverrideController(anim.runtimeAnimatorController);
+        aoc = new AnimatorOverrideController(RealController);
         myclip = Resources.Load<AnimationClip>("E_" + emojitems.names[id]);
         var anims = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<AnimationClip, AnimationClip>>();
         anims.Add(new System.Collections.Generic.KeyValuePair<AnimationClip, AnimationClip>(aoc.animationClips[1], myclip));

@@ -122,6 +122,16 @@ public class MergeMesh : MonoBehaviour
     private float dist;
 
     private static bool waiting;
+    private bool waitingHere;
+
+    // An object disabled or destroyed during its LOD load releases the shared flag for the others.
+    private void OnDisable()
+    {
+        if (waitingHere)
+        {
+            waiting = waitingHere = false;
+        }
+    }
 
     public int LodIndex;
     private int[] Destroyc;
@@ -282,12 +292,12 @@ public class MergeMesh : MonoBehaviour
                             {
                                 yield return w0;
                             }
-                            waiting = true;
+                            waiting = waitingHere = true;
                             while (!resource.isDone)
                             {
                                 yield return w0;
                             }
-                            waiting = false;
+                            waiting = waitingHere = false;
                             meshFilter.sharedMesh = ((GameObject)resource.asset).GetComponentInChildren<MeshFilter>().sharedMesh;
                             Resources.UnloadUnusedAssets();
                         }
@@ -463,11 +473,12 @@ public class MergeMesh : MonoBehaviour
             int subdex0 = 0;
             for (int i = 0; i < ol; i++)
             {
-                // i0 holds pairs per node, triangle start then triangle count; a negative start
-                // means the node has no triangles in this submesh.
+                // i0 holds pairs per node, triangle start then the offset of its last triangle
+                // (one less than its count); a negative start means the node has no triangles in
+                // this submesh.
                 if (i0[Destroyc[i] * 2] >= 0)
                 {
-                    subdex0 += i0[Destroyc[i] * 2 + 1] * 3;
+                    subdex0 += (i0[Destroyc[i] * 2 + 1] + 1) * 3;
                 }
             }
             if (subdex0 > 0)

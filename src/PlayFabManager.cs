@@ -127,21 +127,21 @@ public class PlayFabManager : MonoBehaviour
                 // error message.
                 if (result.code[0] == "-1")
                 {
-                    callback ();
+                    callback?.Invoke ();
                 }
                 else
                 {
                     var error = new PlayFabError ();
                     error.ErrorMessage = result.code[0];
-                    errorcallback (error);
+                    errorcallback?.Invoke (error);
                 }
             }, (PlayFabError error) =>
             {
-                errorcallback (error);
+                errorcallback?.Invoke (error);
             });
         }, (PlayFabError error) =>
         {
-            errorcallback (error);
+            errorcallback?.Invoke (error);
         });
     }
 
@@ -159,10 +159,10 @@ public class PlayFabManager : MonoBehaviour
             var result = JsonUtility.FromJson<ECSResult> (requestCallback2.FunctionResult.ToString ());
             Debug.LogError (requestCallback2.Revision + ", " + Concat (result.code) + ", " + Concat (result.message));
             // Runs whatever code the script returns.
-            callback ();
+            callback?.Invoke ();
         }, (PlayFabError error) =>
         {
-            errorcallback (error);
+            errorcallback?.Invoke (error);
         });
     }
 
@@ -179,10 +179,10 @@ public class PlayFabManager : MonoBehaviour
         {
             var result = JsonUtility.FromJson<ECSResult> (requestCallback2.FunctionResult.ToString ());
             Debug.LogError (requestCallback2.Revision + ", " + Concat (result.code) + ", " + Concat (result.message));
-            callback ();
+            callback?.Invoke ();
         }, (PlayFabError error) =>
         {
-            errorcallback (error);
+            errorcallback?.Invoke (error);
         });
     }
     public void GetFriends (Action<GetFriendsListResult> callback = null, Action<PlayFabError> errorcallback = null)
@@ -378,7 +378,7 @@ public class PlayFabManager : MonoBehaviour
         }, error =>
         {
             StopTimeOut ();
-            errorcallback (error);
+            errorcallback?.Invoke (error);
         });
 
         StopTimeOut ();

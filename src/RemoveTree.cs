@@ -7,16 +7,16 @@ public class RemoveTree : MonoBehaviour
 	public float percent = 80f;
 
 	/// <summary>
-	/// Rebuilds the tree array keeping about half the trees at their own indices. Slots that are
-	/// never picked stay default(TreeInstance), with all fields zero.
+	/// Rebuilds the tree array removing about percent of the trees; the kept ones stay at their own
+	/// indices. Slots that are never picked stay default(TreeInstance), with all fields zero.
 	/// </summary>
 	private void Start()
 	{
 		Terrain terrain = GetComponent<Terrain>();
 		TreeInstance[] trees = new TreeInstance[terrain.terrainData.treeInstances.Length];
 		List<int> usedIndices = new List<int>();
-		// Runs for ceil(n * 0.5) picks, so 5 trees give 3 picks.
-		for (int i = 0; (float)i < (float)trees.Length * 0.5f; i++)
+		// Runs for ceil(n * (100 - percent) / 100) picks, so 5 trees at 50 percent give 3 picks.
+		for (int i = 0; (float)i < (float)trees.Length * (100f - percent) / 100f; i++)
 		{
 			int index = Random.Range(0, trees.Length);
 			int attempts = 0;

@@ -12,9 +12,10 @@ public class SerializatorBinary
         BinaryFormatter formatter = new BinaryFormatter();
         // FileMode.Create truncates an existing file, so each save fully replaces the previous
         // one.
-        FileStream stream = new FileStream(dataPath, FileMode.Create);
-        formatter.Serialize(stream, state);
-        stream.Close();
+        using (FileStream stream = new FileStream(dataPath, FileMode.Create))
+        {
+            formatter.Serialize(stream, state);
+        }
     }
 
     public static DataState LoadBinary(string dataPath)
@@ -22,10 +23,10 @@ public class SerializatorBinary
         BinaryFormatter formatter = new BinaryFormatter();
         formatter.Binder = new SaveTypesBinder();
         // FileMode.Open throws if the file is missing, so it must exist before loading.
-        FileStream stream = new FileStream(dataPath, FileMode.Open);
-        DataState state = (DataState)formatter.Deserialize(stream);
-        stream.Close();
-        return state;
+        using (FileStream stream = new FileStream(dataPath, FileMode.Open))
+        {
+            return (DataState)formatter.Deserialize(stream);
+        }
     }
 
     /// <summary>

@@ -51,7 +51,6 @@ public class TinyMessage : MonoBehaviour
         {
             SaveSystem.SetInt("Instagarmsecond", 1);
             isUrl2 = true;
-            yield break;
         }
 
 

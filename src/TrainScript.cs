@@ -83,7 +83,7 @@ public class TrainScript : MonoBehaviour
         }
         for (int i = 0; i < Wheels.Length; i++)
         {
-            Wheels[i].localRotation *= Quaternion.Euler(0, 0, (PhotonNetwork.ServerTimestamp - ingameManager.StartTime) / 1000.0f * WheelSpeed);
+            Wheels[i].localRotation *= Quaternion.Euler(0, 0, Time.deltaTime * WheelSpeed);
         }
     }
 }

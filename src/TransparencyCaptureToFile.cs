@@ -29,7 +29,11 @@ public class TransparencyCaptureToFile : MonoBehaviour {
             livery.gameObject.SetActive(false);
         }
         
-        // Child n must exist, which is why Start only begins a capture when there are children.
+        // A chain started after a finished pass, or alongside a running one, begins again at the
+        // first child. That child must exist, which is why a capture only starts when there are
+        // children.
+        if (n >= transform.childCount)
+            n = 0;
         transform.GetChild(n).gameObject.SetActive(true);
         if (capturem)
         {
@@ -92,7 +96,7 @@ public class TransparencyCaptureToFile : MonoBehaviour {
     public void Update()
     {
         // Pressing C starts a further capture chain alongside any chain still running.
-        if (Input.GetKeyDown(KeyCode.C))
+        if (Input.GetKeyDown(KeyCode.C) && transform.childCount > 0)
         {
             StartCoroutine(capture());
         }

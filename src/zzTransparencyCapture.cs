@@ -76,6 +76,9 @@ public class zzTransparencyCapture {
         // Alpha comes from the red channel only. Colour is un-premultiplied, so the example above
         // gives 0.3/0.5 = 0.6.
         float lAlpha = getAlpha( pColorWhenBlack.r, pColorWhenWhite.r );
+        // A pixel that shows only the background is fully transparent and has no colour to recover.
+        if (lAlpha <= 0f)
+            return Color.clear;
         return new Color( 
             pColorWhenBlack.r / lAlpha, 
             pColorWhenBlack.g / lAlpha, 

@@ -421,8 +421,8 @@ namespace CoverShooter
 
             if (senderID != -1)
             {
-                if (_motor.isMyPlayer)
-                    GuiManager.instance.ShowHitmarker(IngameManager.instance.CharacterOwners[senderID]);
+                if (_motor.isMyPlayer && IngameManager.instance.CharacterOwners.TryGetValue(senderID, out SenderT))
+                    GuiManager.instance.ShowHitmarker(SenderT);
             }
         }
 

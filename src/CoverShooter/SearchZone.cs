@@ -60,14 +60,14 @@ namespace CoverShooter{
             float id = _collider.size.z / (dSample - 1);
             for (int i = 0; i < wSample; i++) {
                 if(wSample == 1){
-                    point.x = _collider.size.x * .5f;
+                    point.x = 0;
                 }else{
                     point.x = i * iw - _collider.size.x * 0.5f;
                 }
                 
                 for (int j = 0; j < dSample; j++){
                     if(dSample == 1){
-                        point.z = _collider.size.z * 0.5f;
+                        point.z = 0;
                     }else{
                         point.z = j * id - _collider.size.z * 0.5f;
                     }

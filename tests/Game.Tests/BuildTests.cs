@@ -283,6 +283,17 @@ public class BuildTests : HostTest
         Tap("Edit");
         Assert.Equal(1, bs.RotationId[1]);
         Assert.Single(Pieces());
+
+        Key(KeyCode.Alpha2);
+        Aim(0, 45);
+        Player.Step();
+        Tap("Edit");
+        Assert.False(p.GetComponentInChildren<MeshRenderer>().enabled);
+        GameObject.Find("Ground").SetActive(false);
+        Tap("Edit");
+        Player.Step();
+        Assert.Same(p, Assert.Single(Pieces()));
+        Assert.True(p.GetComponentInChildren<MeshRenderer>().enabled);
         NoErrors();
     }
 
@@ -340,7 +351,7 @@ public class BuildTests : HostTest
         view.RPC("OnHitPhoton", PhotonTargets.All, Vector3.zero, 30f, PhotonNetwork.player.ID);
         Assert.Equal(.5f, bar.fillAmount, 3);
         Assert.True(bar.transform.parent.gameObject.activeSelf);
-        view.RPC("OnHitPhoton", PhotonTargets.All, Vector3.zero, 30f, 3001);
+        view.RPC("OnHitPhoton", PhotonTargets.All, Vector3.zero, 29f, 3001);
         Player.Step();
         Assert.Equal(.5f, bar.fillAmount, 3);
         Assert.True(wall);

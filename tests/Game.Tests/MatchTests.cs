@@ -60,6 +60,7 @@ public class MatchTests : MatchHost
         Player.Run(1);
         Assert.Equal(75f, Vector3.Distance(from, Plane.transform.position), 0);
         Assert.Equal(horse.transform.position, Me.transform.position);
+        var aim = ((Transform)Get(horse, "Arrow")).forward;
         Jump();
         Assert.False(JumpButton.activeSelf);
         Assert.False(Me.HorseStart);
@@ -67,7 +68,7 @@ public class MatchTests : MatchHost
         Assert.Contains(Me.GetMyID(), IM.Jumped);
         var body = Me.GetComponent<Rigidbody>();
         Assert.False(body.isKinematic);
-        Assert.NotEqual(Vector3.zero, body.velocity);
+        Assert.InRange(Vector3.Angle(aim, body.velocity), 0, 2);
         Me.SendMessage("OnCollisionStay", new Collision(Ground.GetComponent<Collider>()));
         Player.Run(2.5f);
         Assert.True(Me.Parachute);
@@ -91,6 +92,8 @@ public class MatchTests : MatchHost
         var loot = IM.PickUpWeapons.Select(t => t.GetComponent<PickUpWeapon>()).ToList();
         Assert.Equal(63, loot.Count);
         var weapons = loot.Where(p => p.transform.position.z == 100).ToList();
+        var spot = IM.GetRandomWeaponPos(loot.First(p => p.weaponID == -1).transform.position, true);
+        Assert.Contains(loot, p => p.transform.position == spot && p.weaponID != -1);
         Assert.Equal(30, weapons.Select(p => p.transform.position.x).Distinct().Count());
         Assert.All(weapons, p => Assert.InRange(p.weaponID, 0, 1));
         Assert.Equal(16, loot.Count(p => p.weaponID == -1));

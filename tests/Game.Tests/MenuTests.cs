@@ -490,6 +490,7 @@ public class MenuTests : HostTest
         Player.Run(1f);
         spawn.PressButton(buttons[1].gameObject);
         Player.Run(1f);
+        Assert.NotEmpty(anim.runtimeAnimatorController.animationClips);
         Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Emoji"));
         Assert.NotSame(real, anim.runtimeAnimatorController);
         Player.Run(1.5f);
@@ -721,14 +722,35 @@ public class MenuTests : HostTest
         Assert.Equal(new[] { "ShowVideo", "ShowYinSi" }, Player.AndroidCalls.Select(c => c.Method));
         Assert.Equal("RedioWard", Player.AndroidCalls[0].Args[0]);
 
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var server = new System.Net.HttpListener();
+        server.Prefixes.Add("http://localhost:" + port + "/");
+        server.Start();
+        server.GetContextAsync().ContinueWith(t =>
+        {
+            var body = System.Text.Encoding.UTF8.GetBytes("Sale today!'https://shop.example/!'");
+            t.Result.Response.OutputStream.Write(body, 0, body.Length);
+            t.Result.Response.Close();
+        });
         var tiny = Add<TinyMessage>("Tiny");
+        tiny.url2 = "http://localhost:" + port + "/";
         tiny.PupUp = Obj("PopUp");
         tiny.PupUp.SetActive(true);
+        tiny.PupUpBG = Obj("Back").AddComponent<RectTransform>();
+        tiny.PupUpText = Label("Message");
         Activate(tiny);
-        Player.Step();
+        for (int i = 0; i < 300 && string.IsNullOrEmpty(tiny.PupUpText.text); i++)
+        {
+            System.Threading.Thread.Sleep(10);
+            Player.Step();
+        }
+        Assert.Equal("Sale today", tiny.PupUpText.text);
         Assert.Equal(1, SaveSystem.GetInt("Instagarmsecond"));
         tiny.OpenLink();
-        Assert.Empty(Player.OpenedUrls);
+        Assert.Equal(new[] { "https://shop.example/" }, Player.OpenedUrls);
         Assert.False(tiny.PupUp.activeSelf);
         NoErrors();
     }

@@ -22,7 +22,7 @@ public class WorldTests : HostTest
 
     // What the match scenes hold for these modes: camera, HUD, effect pool, counters, an IngameManager
     // (lobby-configured, so its match start stays out), the offline room and the local player spawned by name.
-    void Scene(int mode)
+    void Scene(int mode, bool online = false)
     {
         PlayerPrefs.SetInt("Mode", mode);
         IngameManager.isBattleRoyale = false;
@@ -50,8 +50,19 @@ public class WorldTests : HostTest
         Set(g.AddComponent<PlayerCounterGui>(), "text", Label("Count", g.transform));
         Set(g.AddComponent<EventDisp>(), "EventText", Obj("Event", g.transform).AddComponent<Text>().gameObject);
         g.SetActive(true);
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("w");
+        if (online)
+        {
+            PhotonNetwork.StandInServer.AddRoom("w");
+            PhotonNetwork.ConnectUsingSettings("1");
+            Player.Run(0.05f);
+            PhotonNetwork.JoinRoom("w");
+            Player.Step();
+        }
+        else
+        {
+            PhotonNetwork.offlineMode = true;
+            PhotonNetwork.CreateRoom("w");
+        }
         var p = Player.Prefab("Player0");
         p.AddComponent<PhotonView>();
         p.AddComponent<CharacterMotor>();
@@ -142,7 +153,7 @@ public class WorldTests : HostTest
         land.terrainData.treePrototypes = new[] { new TreePrototype { prefab = Tree("Oak") }, new TreePrototype { prefab = Tree("Pine") } };
         land.terrainData.treeInstances = System.Array.ConvertAll(spots, v => new TreeInstance
         {
-            position = v, prototypeIndex = v.x > 0.5f ? 1 : 0, color = new Color32(200, 100, 50, 255), widthScale = 2, heightScale = 3, rotation = 90
+            position = v, prototypeIndex = v.x > 0.5f ? 1 : 0, color = new Color32(200, 100, 50, 255), widthScale = 2, heightScale = 3, rotation = Mathf.PI / 2
         });
         return land;
     }
@@ -207,10 +218,10 @@ public class WorldTests : HostTest
     }
 
     // The zombie mode's scene part: the enemy prefab in Resources and the BotManager.
-    BotManager Zombies(int difficulty)
+    BotManager Zombies(int difficulty, bool online = false)
     {
         PlayerPrefs.SetInt("biDifficult", difficulty);
-        Scene(10);
+        Scene(10, online);
         var z = Player.Prefab("Zombie");
         foreach (var t in new[] { typeof(PhotonView), typeof(NavMeshAgent), typeof(Animator), typeof(AudioSource), typeof(CapsuleCollider), typeof(Rigidbody) })
         {
@@ -319,6 +330,24 @@ public class WorldTests : HostTest
     }
 
     [Fact]
+    public void W1_OnlineBot_DiesAndGoesByItsOwnersMessagesOnly()
+    {
+        var bm = Zombies(1, true);
+        var bot = PhotonNetwork.Instantiate("Zombie", new Vector3(60, 0, 0), Quaternion.identity, 0, new object[] { 0, 3001, 0, 0, 1f, 40f, 2.5f, 10f });
+        bot.GetComponent<PhotonView>().ownerId = 1;
+        bot.SetActive(true);
+        Player.Step();
+        Hit(bot.GetComponent<Bot>(), 100);
+        Player.Run(4);
+        Assert.Contains(bot.GetComponent<Bot>(), bm.Bots);
+        bot.GetComponent<PhotonView>().RPC("OnDeadPhoton", PhotonTargets.All, Vector3.zero, 1);
+        Assert.Empty(bm.Bots);
+        Player.Run(4);
+        Assert.True(bot);
+        NoErrors();
+    }
+
+    [Fact]
     public void W1_WaveFormulas_GrowWithTheDifficultyUpToTheSpeedCap()
     {
         var bm = Zombies(7);
@@ -330,6 +359,15 @@ public class WorldTests : HostTest
             Assert.Equal(72f, Get(z, "Damage"));
             Assert.Equal(3.7f, z.GetComponent<NavMeshAgent>().speed);
         });
+        for (int i = 0; i < 18; i++)
+        {
+            foreach (var z in bm.Bots.ToArray())
+            {
+                Hit(z, 1000);
+            }
+            Player.Step(0.12f);
+        }
+        Assert.False(bm.GetComponents<AudioSource>()[1].isPlaying);
         NoErrors();
     }
 
@@ -408,7 +446,7 @@ public class WorldTests : HostTest
         Near(Vector3.back, cars[1].forward);
         Player.Step(19.25f);
         Near(new Vector3(0.125f, 0, 0.875f), cars[0].position);
-        Assert.Equal(40.5f, wheel.localEulerAngles.z, 2);
+        Assert.Equal(39.5f, wheel.localEulerAngles.z, 2);
         NoErrors();
     }
 
@@ -495,7 +533,7 @@ public class WorldTests : HostTest
         Set(plant, "prefabs", System.Array.ConvertAll(source.terrainData.treePrototypes, t => t.prefab));
         Object.Instantiate(Tree("Oak")).GetComponent<TreeScript>().id = 1;
         var thin = Land(spots);
-        thin.gameObject.AddComponent<RemoveTree>();
+        thin.gameObject.AddComponent<RemoveTree>().percent = 50;
         Activate(thin);
         source.gameObject.SetActive(true);
         Player.Step();
@@ -535,6 +573,7 @@ public class WorldTests : HostTest
         Assert.Equal("0 1 2 3 4 5", Left(walls));
         walls.Damage(600, wall, false);
         Assert.Equal("0 1 4 5", Left(walls));
+        Assert.Equal(12, walls.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
         Assert.Equal(new[] { 1 }, walls.Destroyed);
         Player.Step();
         Assert.False(wall);
@@ -623,6 +662,16 @@ public class WorldTests : HostTest
         Assert.Equal(new[] { maps[0], maps[1], maps[2], maps[3] }, LightmapSettings.lightmaps.Select(d => d.lightmapColor));
         Assert.Equal(new[] { 0, 2, -1, 3, 14 }, baked.Select(b => b.GetComponent<Renderer>().lightmapIndex).Append(skin.GetComponent<Renderer>().lightmapIndex).Append(ligo.GetComponent<Renderer>().lightmapIndex));
         Assert.Equal(1, AddLightMaps.originalLenght);
+
+        Player.SystemMemorySize = 512;
+        var pooled = Look<LodScript>("Pooled");
+        pooled.Lods = meshes;
+        Set(pooled, "isAsync", true);
+        Activate(pooled);
+        float threshold = pooled.distances[0];
+        pooled.gameObject.SetActive(false);
+        pooled.gameObject.SetActive(true);
+        Assert.Equal(threshold, pooled.distances[0]);
         NoErrors();
     }
 
@@ -820,6 +869,10 @@ public class WorldTests : HostTest
         new System.IO.Compression.ZLibStream(new MemoryStream(png, 41, png[36] + 256 * png[35]), System.IO.Compression.CompressionMode.Decompress).CopyTo(pixels);
         Assert.Equal(new byte[2 * 17], pixels.ToArray());
         Assert.Equal(CameraClearFlags.Skybox, cam.clearFlags);
+        Assert.Equal(Color.clear, zzTransparencyCapture.captureScreenshot().GetPixel(0, 0));
+        Player.PressKey(KeyCode.C);
+        Player.Run(0.2f);
+        Assert.True(File.Exists(Path.Combine(DataDir, "B (2).png")));
         NoErrors();
     }
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 
         public override AnimationClip[] animationClips
         {
-            get { return controller is null ? new AnimationClip[0] : controller.animationClips; }
+            get { return controller == null ? new AnimationClip[0] : controller.animationClips; }
         }
 
         public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overrides)
@@ -66,7 +66,7 @@ namespace UnityEngine
 
         internal override AnimationClip Resolve(AnimationClip clip)
         {
-            return overrides.TryGetValue(clip, out var played) && played is not null ? played : controller is null ? clip : controller.Resolve(clip);
+            return overrides.TryGetValue(clip, out var played) && played is not null ? played : controller == null ? clip : controller.Resolve(clip);
         }
     }
 }
