@@ -361,15 +361,15 @@ namespace CoverShooter
 
             if (Health <= 0)
             {
-                bool isAlone = false;
+                bool teamMateAlive = false;
                 if (_motor.isMyPlayer) {
                     foreach (CharacterMotor teamMate in IngameManager.instance.TeamMate) {
                         if (teamMate.IsAlive) {
-                            isAlone = true;
+                            teamMateAlive = true;
                             break;
                         }   
                     }
-                    if (isAlone) {
+                    if (teamMateAlive) {
                         if (!_motor.isRevive) 
                         {
                             _motor.OnEmoji(IngameManager.instance.reviveEmoji);
