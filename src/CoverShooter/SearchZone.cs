@@ -13,15 +13,13 @@ namespace CoverShooter{
         /// </summary>
         public float Width{
             get{
-                Vector3 s = _collider.size;
-                return s.x * transform.localScale.x;
+                return _collider.size.x * transform.localScale.x;
             }
         }
 
         public float Depth{
             get{
-                Vector3 s = _collider.size;
-                return s.z * transform.localScale.z;
+                return _collider.size.z * transform.localScale.z;
             }
         }
 
@@ -72,8 +70,7 @@ namespace CoverShooter{
                         point.z = j * id - _collider.size.z * 0.5f;
                     }
 
-                    Vector3 result = transform.TransformPoint(point);
-                    yield return result;
+                    yield return transform.TransformPoint(point);
                 }
             }
         }
