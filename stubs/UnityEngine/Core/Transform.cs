@@ -7,8 +7,8 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal Vector3 lp;
-        internal Quaternion lr = new Quaternion(0f, 0f, 0f, 1f);
-        internal Vector3 ls = new Vector3(1f, 1f, 1f);
+        internal Quaternion lr = Quaternion.identity;
+        internal Vector3 ls = Vector3.one;
         internal Transform par;
         internal readonly List<Transform> kids = new List<Transform>();
 
@@ -67,7 +67,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 forward => Rot(rotation, new Vector3(0f, 0f, 1f));
+        public Vector3 forward => Rot(rotation, Vector3.forward);
 
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -117,7 +117,7 @@ namespace UnityEngine
             {
                 position = wp;
                 rotation = wr;
-                var s = p is null ? new Vector3(1f, 1f, 1f) : p.lossyScale;
+                var s = p is null ? Vector3.one : p.lossyScale;
                 ls = new Vector3(Div(ws.x, s.x), Div(ws.y, s.y), Div(ws.z, s.z));
             }
             if (!go.live)
@@ -200,7 +200,7 @@ namespace UnityEngine
         static Quaternion Inv(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-            return n == 0f ? new Quaternion(0f, 0f, 0f, 1f) : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+            return n == 0f ? Quaternion.identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
         static Vector3 Rot(Quaternion q, Vector3 v)

@@ -95,7 +95,7 @@ namespace UnityEngine
 
         static void Defaults()
         {
-            fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+            fogColor = Color.gray;
             fogStartDistance = 0f;
             fogEndDistance = 300f;
         }
