@@ -305,8 +305,7 @@ namespace PlayFab
                 Link(other, Current, r.FunctionName == "AddFriend" ? "requester" : r.FunctionName == "AcceptFriend" ? "confirmed" : null);
                 other.Data["friend"] = string.Join(",", other.Friends.Select(f => f.Key + ":" + f.Value));
             }
-            var json = new JsonObject { { "code", new[] { code } }, { "message", new[] { message } } };
-            return new ExecuteCloudScriptResult { FunctionResult = json, Revision = 1 };
+            return new ExecuteCloudScriptResult { FunctionResult = new JsonObject { { "code", new[] { code } }, { "message", new[] { message } } }, Revision = 1 };
         }
 
         static void Link(Account a, Account b, string tag)

@@ -63,8 +63,7 @@ namespace UnityEngine
         {
             try
             {
-                var r = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (r is IEnumerator e && target is MonoBehaviour mb)
+                if (m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null) is IEnumerator e && target is MonoBehaviour mb)
                 {
                     mb.StartCoroutine(e);
                 }
