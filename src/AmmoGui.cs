@@ -21,7 +21,7 @@ public class AmmoGui : MonoBehaviour
     private CoverShooter.CharacterMotor motor;
     private int currentWeapon;
     private CoverShooter.Gun gun;
-    private WaitForSeconds w01 = new WaitForSeconds(0.15f);
+    private WaitForSeconds w015 = new WaitForSeconds(0.15f);
     private static Color noammo = new Color(1f, 0.4858491f, 0.5250441f);
 
     private void Awake()
@@ -119,7 +119,7 @@ public class AmmoGui : MonoBehaviour
     {
         while (true)
         {
-            yield return w01;
+            yield return w015;
             if (!motor)
             {
                 // Re-fetched while null, because the player may spawn after this UI.
