@@ -57,7 +57,7 @@ public class CurrentRoomCanvas : MonoBehaviour
 		// Hidden rooms run no countdown and wait for the button.
 		if (!PhotonNetwork.room.IsVisible)
 		{
-			if ((bool)TipText)
+			if (TipText)
 			{
 				TipText.text = Tip;
 			}
@@ -126,7 +126,7 @@ public class CurrentRoomCanvas : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 			// Reset each tick so the countdown is skipped while there is no room.
 			lobbyStart = -1;
-			int num = 210;
+			int countdownSeconds = 210;
 			if (PhotonNetwork.room != null)
 			{
 				if (!PhotonNetwork.room.CustomProperties.ContainsKey("LobbyStart"))
@@ -156,10 +156,10 @@ public class CurrentRoomCanvas : MonoBehaviour
 			{
 				// Countdown is 210 seconds scaled by (45 - players)/44, minus seconds since
 				// LobbyStart. One player gives 210 s (3:30); 23 players give 105 s.
-				float num2 = (float)Mathf.RoundToInt((float)num / 44f * (45f - (float)TransformPLG.childCount)) - (float)(PhotonNetwork.ServerTimestamp - lobbyStart) / 1000f;
-				if (num2 < 0f || TransformPLG.childCount >= 30)
+				float secondsLeft = Mathf.RoundToInt(countdownSeconds / 44f * (45f - TransformPLG.childCount)) - (PhotonNetwork.ServerTimestamp - lobbyStart) / 1000f;
+				if (secondsLeft < 0f || TransformPLG.childCount >= 30)
 				{
-					num2 = 0f;
+					secondsLeft = 0f;
 					StartText.text = "开始游戏";
 					StartText2.text = StartText.text;
 					// An expired countdown starts the match only with at least two players.
@@ -170,9 +170,9 @@ public class CurrentRoomCanvas : MonoBehaviour
 				}
 				else
 				{
-					int num3 = Mathf.FloorToInt(num2 / 60f);
-					int num4 = Mathf.FloorToInt(num2 % 60f);
-					StartText.text = $"等待更多玩家 ({num3}:{num4:00})";
+					int minutes = Mathf.FloorToInt(secondsLeft / 60f);
+					int seconds = Mathf.FloorToInt(secondsLeft % 60f);
+					StartText.text = $"等待更多玩家 ({minutes}:{seconds:00})";
 					StartText2.text = StartText.text;
 					StartButton.interactable = false;
 					StartIsAvailable.SetActive(value: false);
@@ -181,14 +181,14 @@ public class CurrentRoomCanvas : MonoBehaviour
 				{
 					// Match length grows from 6 minutes and is floored: 15 players give 8, 30 give
 					// 10.
-					int num5 = Mathf.FloorToInt(6f + 4f * ((float)TransformPLG.childCount / 30f));
-					GameTimeText.text = "游戏时间: " + num5 + " 分钟";
+					int gameMinutes = Mathf.FloorToInt(6f + 4f * (TransformPLG.childCount / 30f));
+					GameTimeText.text = "游戏时间: " + gameMinutes + " 分钟";
 					// Send the property only when it changed, not every tick.
-					if (!PhotonNetwork.room.CustomProperties.TryGetValue("GameTime", out outGametime) || (int)outGametime != num5)
+					if (!PhotonNetwork.room.CustomProperties.TryGetValue("GameTime", out outGametime) || (int)outGametime != gameMinutes)
 					{
 						Hashtable customProperties = new Hashtable
 						{
-							{ "GameTime", num5 }
+							{ "GameTime", gameMinutes }
 						};
 						PhotonNetwork.room.SetCustomProperties(customProperties);
 					}
