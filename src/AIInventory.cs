@@ -37,28 +37,28 @@ public class AIInventory : MonoBehaviour
     private void SetWeapon(int id, int index)
     {
         Item itemb = IngameScript.weaponItems.Items[id];
-        WeaponDescription[] array = characterMotor.Weapons;
+        WeaponDescription[] weapons = characterMotor.Weapons;
         if (WeaponPlaceTransform == null)
         {
             // With no mount point set, the weapon is parented to the right-hand bone, which needs
             // a humanoid Animator.
             WeaponPlaceTransform = GetComponent<Animator>().GetBoneTransform(HumanBodyBones.RightHand);
         }
-        GameObject gameObject = (GameObject)Object.Instantiate(itemb.prefab, WeaponPlaceTransform);
-        Gun component = gameObject.GetComponent<Gun>();
-        if (component)
+        GameObject weapon = Object.Instantiate(itemb.prefab, WeaponPlaceTransform);
+        Gun gun = weapon.GetComponent<Gun>();
+        if (gun)
         {
-            component.weaponID = id;
+            gun.weaponID = id;
         }
-        gameObject.name = itemb.name;
+        weapon.name = itemb.name;
         // Destroys the weapon already in the slot so no orphaned object is left behind.
-        if (array[index].Item)
+        if (weapons[index].Item)
         {
-            Object.Destroy(array[index].Item);
+            Object.Destroy(weapons[index].Item);
         }
-        array[index].Item = gameObject;
-        array[index].Type = itemb.type;
-        characterMotor.Weapons = array;
+        weapons[index].Item = weapon;
+        weapons[index].Type = itemb.type;
+        characterMotor.Weapons = weapons;
         // InputWeapon takes the 1-based slot, so the weapon just placed at index is slot index + 1.
         characterMotor.InputWeapon(index + 1);
     }
