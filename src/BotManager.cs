@@ -115,30 +115,30 @@ public class BotManager : MonoBehaviour {
         while (true) {
             if (PhotonNetwork.isMasterClient && inWave && Bots.Count < 20 && waveBots > 0) {
                 int type = Random.Range(0, Enemies.Length);
-                object[] obj = new object[8];
-                obj[0] = type;
-                obj[1] = ++botCounter;
-                obj[2] = Random.Range(0, 2);
-                obj[3] = Random.Range(0, 5);
+                object[] instantiationData = new object[8];
+                instantiationData[0] = type;
+                instantiationData[1] = ++botCounter;
+                instantiationData[2] = Random.Range(0, 2);
+                instantiationData[3] = Random.Range(0, 5);
                 if (!inBossFight) {
-                    obj[4] = 1f;
-                    obj[5] = 40f + 10 * wave + 15 * difficult;
+                    instantiationData[4] = 1f;
+                    instantiationData[5] = 40f + 10 * wave + 15 * difficult;
                     speed = 2.3f + 0.1f * wave + 0.3f * Random.Range(0, 2) + 0.2f * difficult;
                     if (speed > 3.7f)
                         speed = 3.7f;
-                    obj[6] = speed;
-                    obj[7] = 2f * wave + 10 * difficult;
+                    instantiationData[6] = speed;
+                    instantiationData[7] = 2f * wave + 10 * difficult;
                 }
                 else {
-                    obj[4] = 2 + 0.2f * wave + 0.4f * difficult;
-                    obj[5] = 300f + 10 * wave + 80 * difficult;
+                    instantiationData[4] = 2 + 0.2f * wave + 0.4f * difficult;
+                    instantiationData[5] = 300f + 10 * wave + 80 * difficult;
                     speed = 2.3f + 0.1f * wave + 0.3f * Random.Range(0, 2) + 0.2f * difficult;
                     if (speed > 3.7f)
                         speed = 3.7f;
-                    obj[6] = speed;
-                    obj[7] = 5f * wave + 30 * difficult;
+                    instantiationData[6] = speed;
+                    instantiationData[7] = 5f * wave + 30 * difficult;
                 }
-                SpawnJamEnemy(obj);
+                SpawnJamEnemy(instantiationData);
             }
             if (Mathf.Abs(endFog - nowFog) > 1) {
                 nowFog = Mathf.Lerp(nowFog, endFog, 0.2f);
@@ -294,9 +294,9 @@ public class BotManager : MonoBehaviour {
         return false;
     }
 
-    public void SpawnJamEnemy(object[] objs)
+    public void SpawnJamEnemy(object[] instantiationData)
     {
-        int type = (int)objs[0];
+        int type = (int)instantiationData[0];
         Vector3 point;
         bool found;
         int cmCount = ingameManager.CharacterMotors.Count;
@@ -316,7 +316,7 @@ public class BotManager : MonoBehaviour {
         Vector3 lookDirection = new Vector3(0, point.y, 0) - point;
         Quaternion rotation = Quaternion.LookRotation(lookDirection, Vector3.up);
 
-        GameObject bot = PhotonNetwork.Instantiate(Enemies[type], point + Vector3.up * .3f, rotation, 0, objs);
+        GameObject bot = PhotonNetwork.Instantiate(Enemies[type], point + Vector3.up * .3f, rotation, 0, instantiationData);
         bot.SetActive(true);
     }
 
