@@ -137,7 +137,7 @@ public class BuildSystem : MonoBehaviour
 
 
                 int rID = 0;
-                bool tmp = false;
+                bool flipped = false;
 
 
 
@@ -176,11 +176,11 @@ public class BuildSystem : MonoBehaviour
                             // the far side of the cell, so the panel opens flipped.
                             if(selectedObject==2 && Vector3.Distance(editFos.transform.position, editCollided.transform.position) > 2f)
                             {
-                                tmp = true;
+                                flipped = true;
                             }
                             else
                             {
-                                tmp = false;
+                                flipped = false;
                             }
 
                             EditObjectPos = editCollided.transform.position;
@@ -202,7 +202,7 @@ public class BuildSystem : MonoBehaviour
                                 // 180. Facing 1 gives +5 on x and rID 3.
                                 if (RotationId[selectedObject] == 2)
                                 {
-                                    tmp = true;
+                                    flipped = true;
 
                                     Vector3 deltaPos=Vector3.zero;
 
@@ -264,7 +264,7 @@ public class BuildSystem : MonoBehaviour
                     EditObjectScript EOS = EditPanel.GetComponent<EditObjectScript>();
                     if (EOS)
                     {
-                        EOS.Set(rID, vID, tmp);
+                        EOS.Set(rID, vID, flipped);
                     }
                     EditRampScript ERS = EditPanel.GetComponent<EditRampScript>();
                     if (ERS)
