@@ -81,10 +81,10 @@ public class GuiManager : MonoBehaviour
 	Transform FollowTreeHealth;
 	Vector3 FollowPoint;
 
-	public void ScopeSetActive(bool b)
+	public void ScopeSetActive(bool active)
 	{
 		
-		if (b)
+		if (active)
 		{
 			// Remembers whether the fire button was showing so that closing the scope restores it
 			// rather than leaving it forced on.
@@ -95,7 +95,7 @@ public class GuiManager : MonoBehaviour
 		{
 			FireButton.SetActive(lastfireActive);
 		}
-		Scope.gameObject.SetActive(b);
+		Scope.gameObject.SetActive(active);
 		
 	}
 
@@ -355,14 +355,14 @@ public class GuiManager : MonoBehaviour
 	{
 		// PickUpButtons and PickUpItem are parallel lists, and the same index refers to one button
 		// and its item.
-		int a = PickUpItem.IndexOf(Item);
+		int index = PickUpItem.IndexOf(Item);
 
-		if(PickUpButtons[a]!=null)
+		if(PickUpButtons[index]!=null)
 		 {
-			Destroy(PickUpButtons[a].gameObject);
-			PickUpButtons.RemoveAt(a);
+			Destroy(PickUpButtons[index].gameObject);
+			PickUpButtons.RemoveAt(index);
 		}
-		PickUpItem.RemoveAt(a);
+		PickUpItem.RemoveAt(index);
 	}
 	public void RemoveAll()
 	{
