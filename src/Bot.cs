@@ -363,8 +363,8 @@ public class Bot : MonoBehaviour {
         List<CharacterMotor> motors = IngameManager.instance.CharacterMotors;
         for (int i = 0; i < motors.Count; i++) {
             if (motors[i].GetMyID() == senderID) {
-                Vector3 vector = motors[i].transform.position - transform.position;
-                ri.AddForceAtPosition(-vector.normalized * 5, hitpoint, ForceMode.Impulse);
+                Vector3 toAttacker = motors[i].transform.position - transform.position;
+                ri.AddForceAtPosition(-toAttacker.normalized * 5, hitpoint, ForceMode.Impulse);
                 break;
             }
         }
