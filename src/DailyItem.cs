@@ -53,7 +53,7 @@ public class DailyItem : MonoBehaviour
                 useable = true;
                 DayText.color = Color.green;
                 reWardText.color = Color.green;
-                image.color = new Color(0, 1, 0.005835056f, 0.4352941f);
+                image.color = availableColor;
 
             }
         }
