@@ -15,8 +15,7 @@ public class BeToOne : MonoBehaviour
     public void StartReplace()
     {
         // Lista 1
-        GameObject parent = gameObject;
-        MeshFilter[] meshBase = parent.GetComponentsInChildren<MeshFilter>();
+        MeshFilter[] meshBase = gameObject.GetComponentsInChildren<MeshFilter>();
 
         // Lista 2
         Dictionary<string, Mesh> meshSome = new Dictionary<string, Mesh>();
