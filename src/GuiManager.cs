@@ -121,7 +121,7 @@ public class GuiManager : MonoBehaviour
 
 	public void ShowEmojiText(int id)
 	{
-		// -1 and the two revive emoji ids right after reviveEmoji do not bring up the emoji text.
+		// -1 and the two revive emoji ids, reviveEmoji and the one after it, do not bring up the emoji text.
 		if (id != -1 && id!= IngameManager.instance.reviveEmoji&& id != IngameManager.instance.reviveEmoji+1)
 		{
 			EmojiText.gameObject.SetActive(true);
@@ -395,7 +395,7 @@ public class GuiManager : MonoBehaviour
 		int WeaponID = pickupweapon.weaponID;
 		if (WeaponID == -1)
 		{
-			// Weapon id -1 marks wood, which sets wood to 3 instead of adding a weapon.
+			// Weapon id -1 marks wood, which adds 3 wood instead of a weapon.
 			BuildSystem.instantiate.SetWood(3);
 		}
 		else
