@@ -18,15 +18,15 @@ public class HitMarker : MonoBehaviour
 		color.a = 1;
 	}
 	float rotation;
-	Vector2 v1;
-	Vector2 v2;
+	Vector2 cameraPos;
+	Vector2 targetPos;
 	Vector2 targetDir;
 
 	float AngleInDeg(Vector3 vec1, Vector3 vec2)
 	{
 		// Returns the angle in degrees of vec2 as seen from vec1, in the plane given by the x and
 		// y of the vectors.
-		return Mathf.Atan2(vec2.y - vec1.y, vec2.x - vec1.x) * 180 / 3.14159265359f;
+		return Mathf.Atan2(vec2.y - vec1.y, vec2.x - vec1.x) * 180 / Mathf.PI;
 	}
 	// Update is called once per frame
 	void Update()
@@ -43,11 +43,11 @@ public class HitMarker : MonoBehaviour
 		{
 			// World x/z are mapped to 2D x/y, so the marker points at the target on the ground
 			// plane, corrected for camera yaw.
-			v1.x = Camera.position.x;
-			v1.y = Camera.position.z;
-			v2.x = Target.position.x;
-			v2.y = Target.position.z;
-			float angle = AngleInDeg(v1, v2) - 90 + Camera.eulerAngles.y;
+			cameraPos.x = Camera.position.x;
+			cameraPos.y = Camera.position.z;
+			targetPos.x = Target.position.x;
+			targetPos.y = Target.position.z;
+			float angle = AngleInDeg(cameraPos, targetPos) - 90 + Camera.eulerAngles.y;
 			transform.rotation = Quaternion.Euler(0, 0, angle);
 		}
 		
