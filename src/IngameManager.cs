@@ -188,13 +188,13 @@ public class IngameManager : MonoBehaviour
         if (!PhotonNetwork.offlineMode)
         {
             StartCoroutine(SetProperies());
-            var y = PhotonNetwork.room.CustomProperties;
+            var roomProperties = PhotonNetwork.room.CustomProperties;
             // The shared "random" seed makes every client place the map centre and the storm
             // identically. The offset is within ±100 of (250, 250).
-            if (y.ContainsKey("random"))
+            if (roomProperties.ContainsKey("random"))
             {
                 Debug.LogError("Van Random He");
-                RandomNum = (int)y["random"];
+                RandomNum = (int)roomProperties["random"];
                 UnityEngine.Random.InitState(RandomNum);
                 MapCenter.position = new Vector3(250 + UnityEngine.Random.Range(-100, 100), 1.22f, 250 + UnityEngine.Random.Range(-100, 100));
                 if (StormCylinder)
@@ -215,8 +215,8 @@ public class IngameManager : MonoBehaviour
         // RandomNum, so player ID picks match.
         UnityEngine.Random.InitState(RandomNum);
         iss = GetComponent<IngameScript>();
-        Vector3[] v = iss.SpawnPoints;
-        int count = v.Length;
+        Vector3[] points = iss.SpawnPoints;
+        int count = points.Length;
         int spawnIdx = 0;
         bool[] used = new bool[count];
         Vector3[] spawns = new Vector3[count];
@@ -234,7 +234,7 @@ public class IngameManager : MonoBehaviour
                 }
             }
             used[idx] = true;
-            spawns[spawnIdx] = v[idx];
+            spawns[spawnIdx] = points[idx];
             spawnIdx++;
             if (spawnIdx == count)
             {
@@ -616,8 +616,8 @@ public class IngameManager : MonoBehaviour
                     PhotonNetwork.room.SetCustomProperties(h);
                 }
                 Item item= new Item();
-                List<int> iii = new List<int>();
-                int ii = 0;
+                List<int> usedSlots = new List<int>();
+                int slot = 0;
                 // 30 weapons go on distinct WeaponRandomPos slots. Chainsaws, medkits and
                 // prefab-less items are rerolled. Rarity goes to the object as 0 common, 1
                 // uncommon, 2 rare.
@@ -630,28 +630,28 @@ public class IngameManager : MonoBehaviour
                         cont = item.prefab == null || item.type == WeaponType.ChainSaw || item.type == WeaponType.Medkit;
                     }
                     object[] ob = new object[1];
-                    int o = 0;
+                    int rarityLevel = 0;
                     if (item.rarity == "Uncommon")
                     {
-                        o = 1;
+                        rarityLevel = 1;
                     }
                     else if (item.rarity == "Rare")
                     {
-                        o = 2;
+                        rarityLevel = 2;
                     }
-                    ob[0] = o;
-                    // If all slots are taken after 10000 tries, ii keeps its last value and the
+                    ob[0] = rarityLevel;
+                    // If all slots are taken after 10000 tries, slot keeps its last value and the
                     // slot is reused.
                     for (int j = 0; j < 10000; j++)
                     {
-                        ii = UnityEngine.Random.Range(0, WeaponRandomPos.Length);
-                        if (!iii.Contains(ii))
+                        slot = UnityEngine.Random.Range(0, WeaponRandomPos.Length);
+                        if (!usedSlots.Contains(slot))
                         {
-                            iii.Add(ii);
+                            usedSlots.Add(slot);
                             break;
                         }
                     }
-                    PhotonNetwork.Instantiate(item.name, WeaponRandomPos[ii], Quaternion.identity, 0, ob);
+                    PhotonNetwork.Instantiate(item.name, WeaponRandomPos[slot], Quaternion.identity, 0, ob);
                 }
                 
                 List<int> randomIndexesForSpawnPoints = new List<int>();
@@ -694,16 +694,16 @@ public class IngameManager : MonoBehaviour
                             cont = item.prefab == null || item.type == WeaponType.ChainSaw || item.type == WeaponType.Medkit;
                         }
                         object[] ob = new object[1];
-                        int o = 0;
+                        int rarityLevel = 0;
                         if (item.rarity == "Uncommon")
                         {
-                            o = 1;
+                            rarityLevel = 1;
                         }
                         else if (item.rarity == "Rare")
                         {
-                            o = 2;
+                            rarityLevel = 2;
                         }
-                        ob[0] = o;
+                        ob[0] = rarityLevel;
                         PhotonNetwork.Instantiate(item.name, spawnPoint, Quaternion.identity, 0, ob);
                     }
                 }
@@ -1054,22 +1054,22 @@ public class IngameManager : MonoBehaviour
             }
         }
     }
-    public static bool isOnStorm(Vector3 v2)
+    public static bool isOnStorm(Vector3 pos)
     {
-        v2.y = 0;
+        pos.y = 0;
         // Horizontal distance only. RadiusFix pulls the edge slightly inward.
-        if (Vector3.Distance(v2, StormOrigin) > (CylinderSize / 2) * instance.RadiusFix)
+        if (Vector3.Distance(pos, StormOrigin) > (CylinderSize / 2) * instance.RadiusFix)
         {
             return true;
         }
         return false;
     }
-    public static bool isOnStorm(Vector3 v2, float range)
+    public static bool isOnStorm(Vector3 pos, float range)
     {
-        v2.y = 0;
+        pos.y = 0;
         // The range widens the safe check, so a point counts as in the storm only when it is more
         // than range beyond the edge.
-        if (Vector3.Distance(v2, StormOrigin) - range > (CylinderSize / 2) * instance.RadiusFix)
+        if (Vector3.Distance(pos, StormOrigin) - range > (CylinderSize / 2) * instance.RadiusFix)
         {
             return true;
         }
@@ -1093,7 +1093,7 @@ public class IngameManager : MonoBehaviour
         Transform bestTarget;
         bool bestWeap = UnityEngine.Random.Range(0, 2) == 0;
         bestWeap = true;
-        float closestDistanceSqr = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
         float dis;
         List<int> used = new List<int>();
         for (int i = 0; i < 1000; i++)
@@ -1105,13 +1105,13 @@ public class IngameManager : MonoBehaviour
             if (bestWeap)
             {
                 bestTarget = null;
-                closestDistanceSqr = Mathf.Infinity;
+                closestDistance = Mathf.Infinity;
                 for (int j = 0; j < PickUpWeapons.Count; j++)
                 {
                     dis = Vector3.Distance(PickUpWeapons[j].position, pos);
-                    if (closestDistanceSqr > dis && !used.Contains(j))
+                    if (closestDistance > dis && !used.Contains(j))
                     {
-                        closestDistanceSqr = dis;
+                        closestDistance = dis;
                         bestTarget = PickUpWeapons[j];
                     }
                 }
@@ -1153,13 +1153,13 @@ public class IngameManager : MonoBehaviour
     public Transform GetClosestWeapon(Vector3 pos, float smallest = 1)
     {
         Transform bestTarget = null;
-        float closestDistanceSqr;
+        float distance;
         for (int j = 0; j < PickUpWeapons.Count; j++)
         {
-            closestDistanceSqr = Vector3.Distance(pos, PickUpWeapons[j].position);
-            if (smallest > closestDistanceSqr)
+            distance = Vector3.Distance(pos, PickUpWeapons[j].position);
+            if (smallest > distance)
             {
-                smallest = closestDistanceSqr;
+                smallest = distance;
                 bestTarget = PickUpWeapons[j];
             }
         }
