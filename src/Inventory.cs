@@ -17,12 +17,12 @@ public class Inventory : MonoBehaviour
         {
             characterMotor = GetComponent<CharacterMotor>();
         }
-        Item itemb = IngameScript.weaponItems.Items[weaponId];
-        WeaponDescription[] array = characterMotor.Weapons;
+        Item item = IngameScript.weaponItems.Items[weaponId];
+        WeaponDescription[] weapons = characterMotor.Weapons;
         int index = -1;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < weapons.Length; i++)
         {
-            if (!array[i].Item)
+            if (!weapons[i].Item)
             {
                 index = i;
                 break;
@@ -33,7 +33,7 @@ public class Inventory : MonoBehaviour
         {
             index = Mathf.Max(characterMotor.CurrentWeapon - 1, 0);
             characterMotor.DropWeapon(index);
-            array = characterMotor.Weapons;
+            weapons = characterMotor.Weapons;
         }
         if (WeaponPlaceTransform == null)
         {
@@ -44,28 +44,28 @@ public class Inventory : MonoBehaviour
                 WeaponPlaceTransform = transform;
             }
         }
-        GameObject gameObject = (GameObject)Object.Instantiate(itemb.prefab, WeaponPlaceTransform);
-        Gun component = gameObject.GetComponent<Gun>();
-        if (component)
+        GameObject weaponObject = Object.Instantiate(item.prefab, WeaponPlaceTransform);
+        Gun gun = weaponObject.GetComponent<Gun>();
+        if (gun)
         {
-            component.weaponID = weaponId;
+            gun.weaponID = weaponId;
             if (allclip != -1)
             {
-                component.AllClip = allclip;
+                gun.AllClip = allclip;
             }
             if (clip != -1)
             {
-                component.Clip = clip;
+                gun.Clip = clip;
             }
         }
-        gameObject.name = itemb.name;
-        if (array[index].Item)
+        weaponObject.name = item.name;
+        if (weapons[index].Item)
         {
-            Object.Destroy(array[index].Item);
+            Object.Destroy(weapons[index].Item);
         }
-        array[index].Item = gameObject;
-        array[index].Type = itemb.type;
-        characterMotor.Weapons = array;
+        weapons[index].Item = weaponObject;
+        weapons[index].Type = item.type;
+        characterMotor.Weapons = weapons;
         // An automatic pick-up fills a free slot and keeps the held weapon in hand.
         bool select = !autoPickUp || replaced || characterMotor.CurrentWeapon == 0;
         characterMotor.InputWeapon(select ? index + 1 : characterMotor.CurrentWeapon);
