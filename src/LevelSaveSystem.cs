@@ -46,15 +46,15 @@ public class LevelSaveSystem : MonoBehaviour
             var BS = BuildSystem.instantiate;
             SaveClass saveClass = new SaveClass();
             var buildingS = FindObjectsOfType<BuildObjScript>();
-            int[] z = new int[buildingS.Length];
+            int[] toSave = new int[buildingS.Length];
             int counter = 0;
             for (int i = 0; i < buildingS.Length; i++)
             {
                 if (!buildingS[i].noSave)
                 {
-                    // z collects the indices of saveable buildings, so only its first counter
+                    // toSave collects the indices of saveable buildings, so only its first counter
                     // entries are valid.
-                    z[counter++] = i;
+                    toSave[counter++] = i;
                 }
             }
             int[] buildIDs = new int[counter];
@@ -65,10 +65,10 @@ public class LevelSaveSystem : MonoBehaviour
 
             float min = Mathf.Infinity;
             int closestIndex = 0;
-            Vector3 p;
+            Vector3 angles;
             for (int i = 0; i < counter; i++)
             {
-                var t = buildingS[z[i]];
+                var t = buildingS[toSave[i]];
                 buildIDs[i] = t.id;
                 buildvIDs[i] = t.vID;
 
@@ -86,8 +86,8 @@ public class LevelSaveSystem : MonoBehaviour
                 for (int j = 0; j < rns.Length; j++)
                 {
                     float _r = rns[j];
-                    p = t.transform.eulerAngles;
-                    float _dAngle = Mathf.Abs(Mathf.DeltaAngle(_r, p.y));
+                    angles = t.transform.eulerAngles;
+                    float _dAngle = Mathf.Abs(Mathf.DeltaAngle(_r, angles.y));
                     if (_dAngle < min)
                     {
                         min = _dAngle;
@@ -97,7 +97,7 @@ public class LevelSaveSystem : MonoBehaviour
                 buildRotations[i] = closestIndex;
             }
             var merges = FindObjectsOfType<MergeMesh>();
-            List<House> HH = new List<House>();
+            List<House> houses = new List<House>();
             House h;
             for (int i = 0; i < merges.Length; i++)
             {
@@ -109,7 +109,7 @@ public class LevelSaveSystem : MonoBehaviour
                     h.n = merges[i].transform.name;
                     h.d = merges[i].Destroyed.ToArray();
                     h.c = merges[i].DelayDestroy.ToArray();
-                    HH.Add(h);
+                    houses.Add(h);
                 }
             }
 
@@ -132,7 +132,7 @@ public class LevelSaveSystem : MonoBehaviour
             saveClass.buildvIDs = buildvIDs;
             saveClass.buildPoses = buildPoses;
             saveClass.buildRotations = buildRotations;
-            saveClass.houses = HH.ToArray();
+            saveClass.houses = houses.ToArray();
             saveClass.VehiclePoses = VehiclePoses;
             saveClass.VehiclesRotations = VehiclesRotations;
 
