@@ -65,19 +65,19 @@ public class LodScript : MonoBehaviour
 
         for (i = 0; i < m.Length; i++)
         {
-            Material am2;
+            Material diffuseCopy;
             // The cache is static and keyed by the source material, so all instances that share a
             // material also share one copy of it.
-            if (materialD.TryGetValue(m[i], out am2))
+            if (materialD.TryGetValue(m[i], out diffuseCopy))
             {
-                spriteMat[i] = am2;
+                spriteMat[i] = diffuseCopy;
             }
             else
             {
-                am2 = Instantiate(m[i]);
-                am2.shader = Shader.Find("Mobile/Diffuse");
-                materialD.Add(m[i], am2);
-                spriteMat[i] = am2;
+                diffuseCopy = Instantiate(m[i]);
+                diffuseCopy.shader = Shader.Find("Mobile/Diffuse");
+                materialD.Add(m[i], diffuseCopy);
+                spriteMat[i] = diffuseCopy;
             }
         }
 
