@@ -160,17 +160,17 @@ public class MergeMesh : MonoBehaviour
             // they always count as rooted and a cascade never reaches them.
             for (int j = 0; j < MeshNames.Length; j++)
             {
-                bool b = false;
+                bool inNoDestroy = false;
                 string name = MeshNames[j];
                 for (int k = 0; k < noDestroy.Length; k++)
                 {
                     if (noDestroy[k] == name)
                     {
-                        b = true;
+                        inNoDestroy = true;
                         break;
                     }
                 }
-                if (b)
+                if (inNoDestroy)
                 {
                     Connections cons = connections[j];
                     var mid = cons.mid;
@@ -226,8 +226,8 @@ public class MergeMesh : MonoBehaviour
 
             // Preloading every LOD from startIndex switches to synchronous mode, so async loading
             // is used only on devices with less than 600 MB of memory.
-            bool b1 = isAsync && SystemInfo.systemMemorySize >= 600;
-            if (b1)
+            bool preload = isAsync && SystemInfo.systemMemorySize >= 600;
+            if (preload)
             {
                 AsyncLodOff(true, startIndex);
                 Resources.UnloadUnusedAssets();
@@ -350,18 +350,18 @@ public class MergeMesh : MonoBehaviour
     // ロードした破壊情報を反映する関数
     public void Load(int[] delaydestroy, int[] d)
     {
-        bool b = false;
+        bool anyNew = false;
         for (int i = 0; i < d.Length; i++)
         {
             if (!Destroyed.Contains(d[i]))
             {
                 Destroyed.Add(d[i]);
-                b = true;
+                anyNew = true;
                 MeshConnectCount[d[i]] = 0;
                 Destroy(Meshtrans[d[i]].gameObject);
             }
         }
-        if (b)
+        if (anyNew)
         {
             HideObject(-1, default(PhotonMessageInfo)); 
         }
@@ -407,31 +407,31 @@ public class MergeMesh : MonoBehaviour
             Destroy(Meshtrans[index].gameObject);
         }
         int length=-1;
-        int ol;
+        int cutCount;
         if(index == -1)
         {
             if (isAsync)
             {
-                ol = Destroyed.Count;
+                cutCount = Destroyed.Count;
                 Destroyc = Destroyed.ToArray();
             }
             else
             {
-                ol = 0;
+                cutCount = 0;
                 for (int i = 0; i < Destroyed.Count; i++)
                 {
-                    bool b = false;
+                    bool alreadyCut = false;
                     for (int j = 0; j < DestroyedAll[LodIndex].Length; j++)
                     {
                         if (Destroyed[i] == DestroyedAll[LodIndex][j])
                         {
-                            b = true;
+                            alreadyCut = true;
                             break;
                         }
                     }
-                    if (!b)
+                    if (!alreadyCut)
                     {
-                        Destroyc[ol++] = Destroyed[i];
+                        Destroyc[cutCount++] = Destroyed[i];
                     }
                 }
             }
@@ -456,48 +456,48 @@ public class MergeMesh : MonoBehaviour
             {
                 Destroyed.Add(index);
             }
-            ol = 1;
+            cutCount = 1;
             Destroyc[0] = index;
         }
 
 
-        int[] arr;
+        int[] tris;
         int[] subtris0;
         for (int sm = 0; sm < mesh.subMeshCount; sm++)
         {
-            arr = mesh.GetTriangles(sm);
-            int[] i0 = mti[sm].i;
+            tris = mesh.GetTriangles(sm);
+            int[] nodeTris = mti[sm].i;
             mtii0 = mti0[sm].i;
 
 
             int subdex0 = 0;
-            for (int i = 0; i < ol; i++)
+            for (int i = 0; i < cutCount; i++)
             {
-                // i0 holds pairs per node, triangle start then the offset of its last triangle
+                // nodeTris holds pairs per node, triangle start then the offset of its last triangle
                 // (one less than its count); a negative start means the node has no triangles in
                 // this submesh.
-                if (i0[Destroyc[i] * 2] >= 0)
+                if (nodeTris[Destroyc[i] * 2] >= 0)
                 {
-                    subdex0 += (i0[Destroyc[i] * 2 + 1] + 1) * 3;
+                    subdex0 += (nodeTris[Destroyc[i] * 2 + 1] + 1) * 3;
                 }
             }
             if (subdex0 > 0)
             {
                 int count1 = 0,count2=0;
-                subtris0 = new int[arr.Length - subdex0];
-                for (int i = 0; i < ol; i++)
+                subtris0 = new int[tris.Length - subdex0];
+                for (int i = 0; i < cutCount; i++)
                 {
                     index = Destroyc[i];
                     mtms[i] = MeshTrisM[LodIndex].i[sm].i[index];
                 }
-                for (int i = 0; i < ol; i++)
+                for (int i = 0; i < cutCount; i++)
                 {
                     index = Destroyc[i];
                     // Subtracting the node's shift gives where its triangles now sit after earlier
                     // cuts in this LOD.
-                    length = i0[index * 2];
+                    length = nodeTris[index * 2];
                     length -= mtms[i];
-                    subdex0 = i0[index * 2 + 1] * 3;
+                    subdex0 = nodeTris[index * 2 + 1] * 3;
 
                     if (length >= 0)
                     {
@@ -506,7 +506,7 @@ public class MergeMesh : MonoBehaviour
                         // this one.
                         for (int j = count2; j < length * 3; j++)
                         {
-                            subtris0[count1++] = arr[j];
+                            subtris0[count1++] = tris[j];
                         }
 
                         count2 = length * 3 + subdex0 + 3;
@@ -524,9 +524,9 @@ public class MergeMesh : MonoBehaviour
 
                 mti0[sm].i = mtii0;
 
-                for (int j = count2; j < arr.Length; j++)
+                for (int j = count2; j < tris.Length; j++)
                 {
-                    subtris0[count1++] = arr[j];
+                    subtris0[count1++] = tris[j];
                 }
                 mesh.SetTriangles(subtris0, sm);
             }
@@ -632,7 +632,7 @@ public class MergeMesh : MonoBehaviour
 
     public void HideByName(string ObjName)
     {
-        int in0=-1;
+        int node=-1;
         for (int k = 0; k < noDestroy.Length; k++)
         {
             if (noDestroy[k] == ObjName)
@@ -644,20 +644,20 @@ public class MergeMesh : MonoBehaviour
         {
             if (MeshNames[i] == ObjName)
             {
-                in0 = i;
+                node = i;
                 break;
             }
         }
-        if (in0 != -1)
+        if (node != -1)
         {
            // Only an index is sent; every client cuts the same node, so all players must share
            // identical node tables.
-           photonView.RPC("HideObject", PhotonTargets.All, in0);
+           photonView.RPC("HideObject", PhotonTargets.All, node);
         }
     } 
     public int Damage(float amount, GameObject g, bool isMyPlayer)
     {
-        int in0 = -1;
+        int node = -1;
         for (int k = 0; k < noDestroy.Length; k++)
         {
             if (noDestroy[k] == g.name)
@@ -669,30 +669,30 @@ public class MergeMesh : MonoBehaviour
         {
             if (MeshNames[i] == g.name)
             {
-                in0 = i;
+                node = i;
                 break;
             }
         }
-        if (in0 != -1)
+        if (node != -1)
         {
             // Damage is divided by 120 before it reaches node health; e.g. 600 damage removes 5
             // HP.
-            MeshHealth[in0] -= amount / 120;
+            MeshHealth[node] -= amount / 120;
 
             // Every client that lowers health below zero sends the RPC, so HideObject may run more
             // than once for a node and returns early once it is in Destroyed.
-            if (MeshHealth[in0] < 0)
+            if (MeshHealth[node] < 0)
             {
                 // ここでRPCを呼び出して破壊
-                photonView.RPC("HideObject", PhotonTargets.All, in0);
+                photonView.RPC("HideObject", PhotonTargets.All, node);
             }
             else if (isMyPlayer)
             {
-                GuiManager.instance.ShowTreeHealth(MeshHealth[in0] / MeshMaxHealth[in0], g.transform, MeshRandomPoints[in0 * 7], false, false);
+                GuiManager.instance.ShowTreeHealth(MeshHealth[node] / MeshMaxHealth[node], g.transform, MeshRandomPoints[node * 7], false, false);
                 // パーティクル
                 for (int i = 0; i < 3; i++)
                 {
-                    Pool.Spawn(3, MeshRandomPoints[UnityEngine.Random.Range(in0 * 7 + 1, in0 * 7 + 7)]);
+                    Pool.Spawn(3, MeshRandomPoints[UnityEngine.Random.Range(node * 7 + 1, node * 7 + 7)]);
                 }
             }
         }
@@ -702,6 +702,6 @@ public class MergeMesh : MonoBehaviour
             Debug.LogError("Dont Exist" + g.name + ", " + transform.name);
         }
         // Returns the node index that was hit, or -1 for a protected or unknown name.
-        return in0;
+        return node;
     }
 }
