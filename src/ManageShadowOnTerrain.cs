@@ -37,9 +37,8 @@ public class ManageShadowOnTerrain : MonoBehaviour
         GameObject prefab = terrainData.treePrototypes[td.prototypeIndex].prefab;
 
         mf.sharedMesh = instance.TreeMeshes[td.prototypeIndex];
-        Material m = instance.TreeMaterials[td.prototypeIndex];
 
-        mr.material = m;
+        mr.material = instance.TreeMaterials[td.prototypeIndex];
 
         Color c = td.color;
         c.r = c.r * 0.9f;
