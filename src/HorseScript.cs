@@ -77,8 +77,7 @@ public class HorseScript : MonoBehaviour
 					// Maps camera pitch onto arrow pitch. Vertical -90 gives 20, 0 gives 70 and 90
 					// gives 120, before the -70 offset on the next line.
 					float v2 = v / 180 * 100 + 20;
-					Quaternion q = Quaternion.Euler(v2 - 90+20, -1, 0);
-					Arrow.localRotation = q;
+					Arrow.localRotation = Quaternion.Euler(v2 - 90+20, -1, 0);
 				}
 			}
 		}
