@@ -253,15 +253,13 @@ public class IngameManager : MonoBehaviour
         object[] objects = new object[] { SaveSystem.GetInt("Hat" + SaveSystem.GetInt("Character", 0)), SaveSystem.GetInt("ChainS"), SaveSystem.GetInt("HorseSkin"), SaveSystem.GetInt("Skin" + SaveSystem.GetInt("Character", 0)) };
         if (!DebugMode)
         {
-            GameObject go = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), pos, rotation, 0, objects);
-            myPlayer = go.transform;
+            myPlayer = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), pos, rotation, 0, objects).transform;
         }
         else
         {
             // Debug mode drops the player at a random reachable navmesh point and jumps at once
             // instead of waiting for the jump button.
-            GameObject go = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), GetRandomPoint(), rotation, 0, objects);
-            myPlayer = go.transform;
+            myPlayer = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), GetRandomPoint(), rotation, 0, objects).transform;
             JumpBtnPress();
         }
         for (int i = 0; i < ShowWhenJump.Length; i++)
