@@ -14,8 +14,7 @@ public class LobbyScript : MonoBehaviour
         // so the order must not change. The character index picks both the prefab and the
         // per-character keys.
         object[] datas = new object[] { SaveSystem.GetInt("Hat" + SaveSystem.GetInt("Character", 0)), SaveSystem.GetInt("ChainS", 0), SaveSystem.GetInt("HorseSkin", 0), SaveSystem.GetInt("Skin" + SaveSystem.GetInt("Character", 0), 0) };
-        GameObject g = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), pos, rotation, 0, datas);
-        myPlayer = g.transform;
+        myPlayer = PhotonNetwork.Instantiate("Player" + SaveSystem.GetInt("Character", 0), pos, rotation, 0, datas).transform;
     }
 
     private void Start()
