@@ -462,7 +462,7 @@ public class MergeMesh : MonoBehaviour
 
 
         int[] tris;
-        int[] subtris0;
+        int[] keptTris;
         for (int sm = 0; sm < mesh.subMeshCount; sm++)
         {
             tris = mesh.GetTriangles(sm);
@@ -483,8 +483,8 @@ public class MergeMesh : MonoBehaviour
             }
             if (subdex0 > 0)
             {
-                int count1 = 0,count2=0;
-                subtris0 = new int[tris.Length - subdex0];
+                int keptCount = 0,copyFrom=0;
+                keptTris = new int[tris.Length - subdex0];
                 for (int i = 0; i < cutCount; i++)
                 {
                     index = Destroyc[i];
@@ -504,12 +504,12 @@ public class MergeMesh : MonoBehaviour
 
                         // Copy the kept triangles that lie between the previous removed block and
                         // this one.
-                        for (int j = count2; j < length * 3; j++)
+                        for (int j = copyFrom; j < length * 3; j++)
                         {
-                            subtris0[count1++] = tris[j];
+                            keptTris[keptCount++] = tris[j];
                         }
 
-                        count2 = length * 3 + subdex0 + 3;
+                        copyFrom = length * 3 + subdex0 + 3;
 
                         subdex0 = MeshTrisIndex[LodIndex].i[sm].i[index * 2 + 1];
 
@@ -524,11 +524,11 @@ public class MergeMesh : MonoBehaviour
 
                 mti0[sm].i = mtii0;
 
-                for (int j = count2; j < tris.Length; j++)
+                for (int j = copyFrom; j < tris.Length; j++)
                 {
-                    subtris0[count1++] = tris[j];
+                    keptTris[keptCount++] = tris[j];
                 }
-                mesh.SetTriangles(subtris0, sm);
+                mesh.SetTriangles(keptTris, sm);
             }
         }
         MeshTrisM[LodIndex].i = mti0;
