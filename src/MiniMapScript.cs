@@ -20,7 +20,7 @@ public class MiniMapScript : MonoBehaviour
     private List<Transform> enemyPoints = new List<Transform>();
 
     Vector3 rotation = Vector3.zero;
-    Vector3 pos = Vector3.zero, pos2 = Vector3.zero, spos = Vector3.zero;
+    Vector3 pos = Vector3.zero, mapPos = Vector3.zero, spos = Vector3.zero;
 
     readonly Vector3 MapCenter = new Vector3(0, 0, 0);
 
@@ -209,29 +209,29 @@ public class MiniMapScript : MonoBehaviour
         rotation.z = -Target.rotation.eulerAngles.y;
         Arrow.rotation = Quaternion.Euler(rotation);
         pos = (Target.position - TargetPos) * Zoom;
-        pos2.x = pos.x;
-        pos2.z = pos.y;
-        pos2.y = pos.z;
-        Arrow.localPosition = pos2;
+        mapPos.x = pos.x;
+        mapPos.z = pos.y;
+        mapPos.y = pos.z;
+        Arrow.localPosition = mapPos;
         pos = (MapCenter - TargetPos) * Zoom;
-        pos2.x = pos.x;
-        pos2.z = pos.y;
-        pos2.y = pos.z;
-        Map.localPosition = pos2;
+        mapPos.x = pos.x;
+        mapPos.z = pos.y;
+        mapPos.y = pos.z;
+        Map.localPosition = mapPos;
         for (int i = 0; i < enemyPoints.Count; i++)
         {
             enemy = enemies[i];
             pos = (enemy.transform.position - TargetPos) * Zoom;
-            pos2.x = pos.x;
-            pos2.z = pos.y;
-            pos2.y = pos.z;
-            if (!fullMap && pos2.magnitude > mapRadius)
+            mapPos.x = pos.x;
+            mapPos.z = pos.y;
+            mapPos.y = pos.z;
+            if (!fullMap && mapPos.magnitude > mapRadius)
             {
                 // In the small view, markers beyond mapRadius are pinned to the rim in their
                 // direction.
-                pos2=pos2.normalized * mapRadius;
+                mapPos=mapPos.normalized * mapRadius;
             }
-            enemyPoints[i].localPosition = pos2;
+            enemyPoints[i].localPosition = mapPos;
         }
     }
 }
