@@ -21,7 +21,7 @@ public class PlaneScript : MonoBehaviour {
                 started = true;
                 // Heading comes from the shared RandomNum and is set once, when StartTime first
                 // becomes nonzero.
-                transform.root.rotation = Quaternion.Euler(0, (float)IngameManager.instance.RandomNum, 0);
+                transform.root.rotation = Quaternion.Euler(0, IngameManager.instance.RandomNum, 0);
                 if (PhotonNetwork.offlineMode)
                 {
                     transform.localPosition += new Vector3(0, 0, 100);
@@ -30,7 +30,7 @@ public class PlaneScript : MonoBehaviour {
             }
             // Position is derived from server time, so all clients agree. For example, speed 3 and
             // 2000 ms elapsed give 3 × 2 / 0.04 = 150 units.
-            transform.position = StartPos + transform.forward * speed * (float)(PhotonNetwork.ServerTimestamp - IngameManager.instance.StartTime) / 1000 / 0.04f;
+            transform.position = StartPos + transform.forward * speed * (PhotonNetwork.ServerTimestamp - IngameManager.instance.StartTime) / 1000 / 0.04f;
             if (!IngameManager.myPlayer)
             {
                 // Until a local player exists, passing local z 217 triggers the jump.

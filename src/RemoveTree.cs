@@ -16,7 +16,7 @@ public class RemoveTree : MonoBehaviour
 		TreeInstance[] trees = new TreeInstance[terrain.terrainData.treeInstances.Length];
 		List<int> usedIndices = new List<int>();
 		// Runs for ceil(n * (100 - percent) / 100) picks, so 5 trees at 50 percent give 3 picks.
-		for (int i = 0; (float)i < (float)trees.Length * (100f - percent) / 100f; i++)
+		for (int i = 0; i < trees.Length * (100f - percent) / 100f; i++)
 		{
 			int index = Random.Range(0, trees.Length);
 			int attempts = 0;
