@@ -35,7 +35,7 @@ public class ReviveGui : MonoBehaviour
 
         sizeDelta.x = m * realx;
         Slider.sizeDelta = sizeDelta;
-        if ((bool)text)
+        if (text)
         {
             text.text = (m * 100f).ToString("00");
         }

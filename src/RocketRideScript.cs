@@ -44,7 +44,7 @@ public class RocketRideScript : MonoBehaviour
     /// </summary>
     public static void AddScore()
     {
-        if ((bool)instance)
+        if (instance)
         {
             instance._AddScore();
         }
