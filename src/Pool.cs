@@ -31,7 +31,7 @@ public class Pool : MonoBehaviour
 	{
 		public GameObject[] objs;
 
-		private int num = -1;
+		private int current = -1;
 
 		/// <summary>
 		/// Round robin that starts at -1, so with three objects the calls return 0, 1, 2, 0. An
@@ -39,12 +39,12 @@ public class Pool : MonoBehaviour
 		/// </summary>
 		public GameObject GetNext()
 		{
-			num++;
-			if (objs.Length <= num)
+			current++;
+			if (objs.Length <= current)
 			{
-				num = 0;
+				current = 0;
 			}
-			return objs[num];
+			return objs[current];
 		}
 	}
 }
