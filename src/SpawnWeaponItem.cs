@@ -10,22 +10,22 @@ public class SpawnWeaponItem : MonoBehaviour
     {
         weaponItems = Resources.Load("WeaponItems") as WeaponItems;
 
-        List<int> notPrefabs = new List<int>();
-        List<int> ones = new List<int>();
+        List<int> prefabItems = new List<int>();
+        List<int> noPrefabItems = new List<int>();
         // Items that have a prefab are the ones listed. An extra entry with id -1 comes first.
         for (int i = 0; i < weaponItems.Items.Length; i++)
         {
 
             if (weaponItems.Items[i].prefab)
-                notPrefabs.Add(i);
+                prefabItems.Add(i);
             else
             {
-                ones.Add(i);
+                noPrefabItems.Add(i);
             }
         }
         MenuItemG mItem = Instantiate<GameObject>(Item, transform).GetComponent<MenuItemG>();
         mItem.Set(-1);
-        foreach (int p in notPrefabs)
+        foreach (int p in prefabItems)
         {
             mItem = Instantiate<GameObject>(Item, transform).GetComponent<MenuItemG>();
             mItem.Set(p);
