@@ -3,7 +3,7 @@ using CoverShooter;
 
 public class VehicleCharacterCollider : MonoBehaviour
 {
-    static string tag;
+    static string rootTag;
     void OnTriggerEnter(Collider collision)
     {
 
@@ -11,9 +11,9 @@ public class VehicleCharacterCollider : MonoBehaviour
         // Player or Enemy resets the local player's VehicleID to -1.
         if (transform.root != collision.transform.root)
         {
-            tag = collision.transform.root.tag;
+            rootTag = collision.transform.root.tag;
 
-            if (tag != "Player" && tag != "Enemy")
+            if (rootTag != "Player" && rootTag != "Enemy")
                 CharacterMotor.myPlayer.VehicleID = -1;
         }
     }
