@@ -62,13 +62,13 @@ public class PickUpWeapon : MonoBehaviour {
                 GetComponent<Collider>().isTrigger = false;
                 gameObject.AddComponent<DestroyRigidbody>();
             }
-            ParticleSystem ParticleSystemRenderer = GetComponentInChildren<ParticleSystem>();
+            ParticleSystem particles = GetComponentInChildren<ParticleSystem>();
             Renderer[] renderers = GetComponentsInChildren<Renderer>();
             // Without its own particle system, Weapon indexes both Materials and Effects, so both
             // arrays must be long enough.
-            if (ParticleSystemRenderer)
+            if (particles)
             {
-                ps = ParticleSystemRenderer.gameObject;
+                ps = particles.gameObject;
             }
             else
             {
