@@ -107,9 +107,9 @@ public class PlayFabManager : MonoBehaviour
     /// </summary>
     public void AddFriend (string name, Action callback = null, Action<PlayFabError> errorcallback = null)
     {
-        var del = new GetAccountInfoRequest ();
-        del.TitleDisplayName = name;
-        PlayFabClientAPI.GetAccountInfo (del, (GetAccountInfoResult requestCallback) =>
+        var accountRequest = new GetAccountInfoRequest ();
+        accountRequest.TitleDisplayName = name;
+        PlayFabClientAPI.GetAccountInfo (accountRequest, (GetAccountInfoResult requestCallback) =>
         {
             string FriendPFId = requestCallback.AccountInfo.PlayFabId;
             var request = new ExecuteCloudScriptRequest ();
@@ -273,11 +273,11 @@ public class PlayFabManager : MonoBehaviour
         StopTimeOut ();
         PlayerPrefs.SetString ("PlayFabId", result.PlayFabId);
 
-        var lf = result.InfoResultPayload.PlayerProfile;
-        if (lf != null && !string.IsNullOrEmpty (lf.DisplayName))
+        var profile = result.InfoResultPayload.PlayerProfile;
+        if (profile != null && !string.IsNullOrEmpty (profile.DisplayName))
         {
             // The local name wins; a missing or different server name is overwritten.
-            if (lf.DisplayName != PlayerPrefs.GetString ("yourname"))
+            if (profile.DisplayName != PlayerPrefs.GetString ("yourname"))
             {
                 SetName ();
             }
@@ -287,16 +287,16 @@ public class PlayFabManager : MonoBehaviour
             SetName ();
         }
 
-        var th = result.InfoResultPayload.UserData;
-        if (th != null)
+        var userData = result.InfoResultPayload.UserData;
+        if (userData != null)
         {
-            foreach (var r in th)
+            foreach (var r in userData)
             {
                 Debug.LogError ("data: " + r.Key + ", " + r.Value.Value);
             }
-            if (th.ContainsKey ("friend"))
+            if (userData.ContainsKey ("friend"))
             {
-                var data = th["friend"].Value;
+                var data = userData["friend"].Value;
                 // A change in the server-side "friend" data raises the menu alert. This assumes a
                 // MenuScript exists in the loaded scene.
                 if (PlayerPrefs.GetString ("stored_friend") != data)
