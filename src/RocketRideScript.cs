@@ -93,13 +93,13 @@ public class RocketRideScript : MonoBehaviour
             yield return new WaitForSeconds(SpawnTime);
             // Created through Photon so other clients see the rocket. One spawns every SpawnTime
             // seconds.
-            GameObject gameObject = PhotonNetwork.Instantiate("RpgBullet", new Vector3(79.688f, -7.209f, 385.15f),
+            GameObject rocket = PhotonNetwork.Instantiate("RpgBullet", new Vector3(79.688f, -7.209f, 385.15f),
                 Quaternion.Euler(-180f, 90f, 0f), 0);
-            Projectile projectile = gameObject.GetComponent<Projectile>();
+            Projectile projectile = rocket.GetComponent<Projectile>();
             projectile.RocketRideMode = true;
             projectile.Direction = new Vector3(-1f, 0f, 0f);
             projectile.actor = actor;
-            gameObject.SetActive(true);
+            rocket.SetActive(true);
         }
     }
 
