@@ -53,7 +53,6 @@ public class ReviveCollider : MonoBehaviour
 		_health = transform.root.GetComponent<CharacterHealth>();
 		ReviveGui = ReviveCanvas.GetComponentInChildren<ReviveGui>();
 		ReviveCanvas.gameObject.SetActive(false);
-		float time = Time.time;
 		while (true)
 		{
 			dist = Vector3.Distance(camera.position, transform.position);

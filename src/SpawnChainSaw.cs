@@ -20,7 +20,7 @@ public class SpawnChainSaw : MonoBehaviour
 
     private void SetChainSaw(int Id)
     {
-        GameObject g = Instantiate<GameObject>(clothItems.ChainSawModels[Id], transform);
+        Instantiate<GameObject>(clothItems.ChainSawModels[Id], transform);
     }
 
 }
