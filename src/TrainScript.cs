@@ -15,13 +15,13 @@ public class TrainScript : MonoBehaviour
     [SerializeField] float[] followdists;
     float dist;
 
-    Vector3 p1;
-    Vector3 p2;
+    Vector3 frontPoint;
+    Vector3 rearPoint;
 
     Vector3 relativePos;
 
-    float d1;
-    float d2;
+    float frontDist;
+    float rearDist;
 
     float adist;
 
@@ -53,33 +53,33 @@ public class TrainScript : MonoBehaviour
 
             // The front point is half a car length (bdists) ahead and the rear point half behind,
             // both wrapped into the loop range.
-            d1 = dist - followdists[i] + bdists[i] / 2;
-            if (d1 < 0)
+            frontDist = dist - followdists[i] + bdists[i] / 2;
+            if (frontDist < 0)
             {
 
-                d1 = trainManager.allDistance + d1;
+                frontDist = trainManager.allDistance + frontDist;
             }
-            // Only d1 can pass the loop length, because it adds half the car length.
-            if (trainManager.allDistance < d1)
+            // Only frontDist can pass the loop length, because it adds half the car length.
+            if (trainManager.allDistance < frontDist)
             {
-                d1 -= trainManager.allDistance;
+                frontDist -= trainManager.allDistance;
             }
 
-            d2 = dist - bdists[i] / 2 - followdists[i];
-            if (d2 < 0)
+            rearDist = dist - bdists[i] / 2 - followdists[i];
+            if (rearDist < 0)
             {
 
-                d2 = trainManager.allDistance + d2;
+                rearDist = trainManager.allDistance + rearDist;
             }
 
 
-            p1 = trainManager.GetPoint(d1);
-            p2 = trainManager.GetPoint(d2);
+            frontPoint = trainManager.GetPoint(frontDist);
+            rearPoint = trainManager.GetPoint(rearDist);
 
             // The car faces from its rear point to its front point and sits midway between them.
-            relativePos = p1 - p2;
+            relativePos = frontPoint - rearPoint;
             trains[i].rotation = Quaternion.LookRotation(relativePos, Vector3.up);
-            trains[i].position = Vector3.Lerp(p1, p2, 0.5f);
+            trains[i].position = Vector3.Lerp(frontPoint, rearPoint, 0.5f);
         }
         for (int i = 0; i < Wheels.Length; i++)
         {
