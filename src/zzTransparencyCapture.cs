@@ -73,7 +73,7 @@ public class zzTransparencyCapture {
 
 
     private static Color getColor( Color pColorWhenBlack, Color pColorWhenWhite ){
-        // Alpha comes from the red channel only. Colour is un-premultiplied, so the example above
+        // Alpha comes from the red channel only. Colour is un-premultiplied, so getAlpha's example
         // gives 0.3/0.5 = 0.6.
         float lAlpha = getAlpha( pColorWhenBlack.r, pColorWhenWhite.r );
         // A pixel that shows only the background is fully transparent and has no colour to recover.
