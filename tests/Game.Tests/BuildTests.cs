@@ -157,7 +157,7 @@ public class BuildTests : HostTest
     static BuildObjScript At(Vector3 p) => Pieces().Single(b => (b.transform.position - p).magnitude < 0.01f);
 
     [Fact]
-    public void B1_Build_PlacesTheAimedPieceAndSpendsWood()
+    public void Build_PlacesTheAimedPieceAndSpendsWood()
     {
         Scene(1);
         Player.Step();
@@ -219,7 +219,7 @@ public class BuildTests : HostTest
     }
 
     [Fact]
-    public void B2_Edit_RebuildsThePieceAndRestoresTheSettings()
+    public void Edit_RebuildsThePieceAndRestoresTheSettings()
     {
         Scene(4);
         Player.Step();
@@ -298,7 +298,7 @@ public class BuildTests : HostTest
     }
 
     [Fact]
-    public void B3_Pieces_TakeTheirTypeFromTheNameSettleAndBreak()
+    public void Pieces_TakeTheirTypeFromTheNameSettleAndBreak()
     {
         Scene(4);
         var w = (GameObject)Resources.Load("Wall12");
@@ -363,7 +363,7 @@ public class BuildTests : HostTest
     }
 
     [Fact]
-    public void B4_SaveAndLoad_RestoresPiecesHousesAndVehicles()
+    public void SaveAndLoad_RestoresPiecesHousesAndVehicles()
     {
         PlayerPrefs.SetInt("CurrentMap", 2);
         Scene(4);

@@ -7,7 +7,7 @@ using Xunit;
 public class MatchTests : MatchHost
 {
     [Fact]
-    public void R1_MatchSetup()
+    public void MatchSetup()
     {
         PlayerPrefs.SetInt("numofenemies", 3);
         Scene(0, true);
@@ -25,7 +25,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R2_Storm()
+    public void StormShrinksAndHurts()
     {
         Scene(1);
         Player.Run(1.2f);
@@ -50,7 +50,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R3_PlaneAndJump()
+    public void PlaneAndJump()
     {
         Scene(1, true);
         Assert.Equal(IM.RandomNum % 360, Plane.transform.root.eulerAngles.y, 1);
@@ -84,7 +84,7 @@ public class MatchTests : MatchHost
     static HorseScript FindHorse() => Object.FindObjectOfType<HorseScript>();
 
     [Fact]
-    public void R4_Loot()
+    public void Loot()
     {
         Scene(1);
         Player.Run(3);
@@ -114,7 +114,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R5_Hud()
+    public void Hud()
     {
         Scene(1);
         Assert.Equal("50|50", Hp.text);
@@ -137,7 +137,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R6_DamageAndDeath()
+    public void DamageAndDeath()
     {
         Scene(1);
         int me = Me.GetMyID();
@@ -170,7 +170,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R7_Revive()
+    public void Revive()
     {
         Online(8, 1);
         var mate = Remote(1, Me.transform.position + Me.transform.forward * 3);
@@ -199,7 +199,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R8_Spectate()
+    public void Spectate()
     {
         PlayerPrefs.SetInt("numofenemies", 3);
         Scene(0);
@@ -225,7 +225,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R9_PlayersLeft()
+    public void PlayersLeft()
     {
         Scene(1);
         for (int round = 0; round < 2; round++)
@@ -262,7 +262,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R10_MiniMap()
+    public void MiniMap()
     {
         PlayerPrefs.SetInt("numofenemies", 2);
         Scene(0);
@@ -299,7 +299,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R11_Vehicles()
+    public void Vehicles()
     {
         Scene(1);
         Jump();
@@ -337,7 +337,7 @@ public class MatchTests : MatchHost
     }
 
     [Fact]
-    public void R12_Doors()
+    public void Doors()
     {
         Scene(1);
         Jump();

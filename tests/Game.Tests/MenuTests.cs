@@ -79,7 +79,7 @@ public class MenuTests : HostTest
     static int Money => MoneyPanelScript.GetMoney();
 
     [Fact]
-    public void M1_PickAMode_CyclesThroughTheSelectableModesAndSavesIt()
+    public void PickAMode_CyclesThroughTheSelectableModesAndSavesIt()
     {
         SaveSystem.SetInt("offlinerecord", 3);
         var main = Activate(ModeScreen(out var elements));
@@ -103,7 +103,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M1_SavedMode_ShowsItsRecordAndDisablesStartFor7And8()
+    public void SavedMode_ShowsItsRecordAndDisablesStartFor7And8()
     {
         SaveSystem.SetInt("multirecord", 4);
         SaveSystem.SetInt("playwfrecord", 6);
@@ -120,7 +120,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M2_MenuStartUp_FirstRunSettingsAndPageNavigation()
+    public void MenuStartUp_FirstRunSettingsAndPageNavigation()
     {
         SaveSystem.SetInt("Hat1", 9);
         Player.SystemMemorySize = 1200;
@@ -157,7 +157,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M2_DayCounter_CountsWholeDaysOnceAndRaisesTheAlertBelow12()
+    public void DayCounter_CountsWholeDaysOnceAndRaisesTheAlertBelow12()
     {
         PlayerPrefs.SetInt("DailyRewardOpened", 0);
         SaveSystem.SetInt("Daily", 3);
@@ -180,7 +180,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M3_Shop_PreviewsSelectsAndBuysItems()
+    public void Shop_PreviewsSelectsAndBuysItems()
     {
         SaveSystem.SetInt("Money", 100);
         var items = ScriptableObject.CreateInstance<ClothItems>();
@@ -267,7 +267,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M4_MoneyAndXp_SavedRewardsArePaidOnceWithPopups()
+    public void MoneyAndXp_SavedRewardsArePaidOnceWithPopups()
     {
         SaveSystem.SetInt("Money", 20);
         SaveSystem.SetInt("wam", 30);
@@ -323,7 +323,7 @@ public class MenuTests : HostTest
     static Text DayText(DailyItem d) => (Text)Get(d, "DayText");
 
     [Fact]
-    public void M5_DailyReward_ReachableDayAsksForAVideoAndItsCallbackPays()
+    public void DailyReward_ReachableDayAsksForAVideoAndItsCallbackPays()
     {
         SaveSystem.SetInt("Daily", 6);
         SaveSystem.SetInt("DailyUsed1", 1);
@@ -350,7 +350,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M5_Day7_UnlocksCharacter3InsteadOfMoney()
+    public void Day7_UnlocksCharacter3InsteadOfMoney()
     {
         SaveSystem.SetInt("Daily", 7);
         Activate(Menu());
@@ -368,7 +368,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M6_Coupon_RightCodeInAnyCasePaysOnceWrongCodeShowsTheNote()
+    public void Coupon_RightCodeInAnyCasePaysOnceWrongCodeShowsTheNote()
     {
         var prefab = Player.Prefab("CouponPanel");
         var p = prefab.AddComponent<CuponCodePanel>();
@@ -413,7 +413,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M11_Share_FirstShareOpensThePanelLaterSharesPay()
+    public void Share_FirstShareOpensThePanelLaterSharesPay()
     {
         var share = ShareButton(out var panel);
         share.PressShare();
@@ -435,7 +435,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M11_ShareLimit_FourRewardedSharesRemoveTheButtonForGood()
+    public void ShareLimit_FourRewardedSharesRemoveTheButtonForGood()
     {
         SaveSystem.SetInt("Share", 3);
         var share = ShareButton(out _);
@@ -454,7 +454,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M12_Emotes_OneButtonPerEmotePlaysItAndRestoresTheController()
+    public void Emotes_OneButtonPerEmotePlaysItAndRestoresTheController()
     {
         var emotes = ScriptableObject.CreateInstance<Emojitems>();
         emotes.names = new[] { "Wave", "Dance", "Laugh" };
@@ -499,7 +499,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M13_WeaponsList_ListsWeaponsWithPrefabsAndEquipsIntoTheChosenSlot()
+    public void WeaponsList_ListsWeaponsWithPrefabsAndEquipsIntoTheChosenSlot()
     {
         var w = ScriptableObject.CreateInstance<WeaponItems>();
         w.ItemBgs = Enumerable.Range(0, 6).Select(_ => new Sprite()).ToArray();
@@ -558,7 +558,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M14_Settings_TogglesTapModeTutorialsRoomNameRotationClickAndVersion()
+    public void Settings_TogglesTapModeTutorialsRoomNameRotationClickAndVersion()
     {
         var toggle = Add<ToggleGui>("Aim");
         toggle.text = Label("T", toggle.transform);
@@ -638,7 +638,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M15_SavedMaps_ListsUntilTheFirstGapAndLoadsNewOrListedMaps()
+    public void SavedMaps_ListsUntilTheFirstGapAndLoadsNewOrListedMaps()
     {
         foreach (var i in new[] { 0, 1, 3 })
         {
@@ -684,7 +684,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void M16_AdsAndLinks_RewardsPayFiveAndLinksGoToTheBridge()
+    public void AdsAndLinks_RewardsPayFiveAndLinksGoToTheBridge()
     {
         Player.RegisterScene("Menu", () => Activate(Add<AdScript>("Ads")));
         SceneManager.LoadScene("Menu");

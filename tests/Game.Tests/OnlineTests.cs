@@ -100,7 +100,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void M7_ZombieDifficulty_ShowsLocksBuysAndStarts()
+    public void ZombieDifficulty_ShowsLocksBuysAndStarts()
     {
         PlayFabStandIn.AddAccount("Ann", new Dictionary<string, int> { ["infection weekly0"] = 42 });
         SaveSystem.SetInt("infectonR1", 17);
@@ -147,7 +147,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void M8_Leaderboard_ShowsRowsThenTheEmptyAndFailureNotes()
+    public void Leaderboard_ShowsRowsThenTheEmptyAndFailureNotes()
     {
         PlayFabStandIn.AddAccount("Ann", new Dictionary<string, int> { ["online weekly"] = 30 });
         PlayFabStandIn.AddAccount(null, new Dictionary<string, int> { ["online weekly"] = 50 });
@@ -189,7 +189,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void M9_SignIn_PushesTheNameRaisesTheFriendAlertAndUploadsRecords()
+    public void SignIn_PushesTheNameRaisesTheFriendAlertAndUploadsRecords()
     {
         PlayFabStandIn.AddAccount("Bob");
         var me = PlayFabStandIn.AddAccount("Old", null, Player.DeviceUniqueIdentifier);
@@ -231,7 +231,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void G1_RequestsBeforeSignInFailWithItOrRunAfterIt()
+    public void RequestsBeforeSignInFailWithItOrRunAfterIt()
     {
         PlayFabStandIn.AddAccount("Top", new Dictionary<string, int> { ["kills"] = 9 });
         PlayFabStandIn.Offline = true;
@@ -257,7 +257,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void M10_Friends_AddAcceptAndRemoveThroughTheCloudScripts()
+    public void Friends_AddAcceptAndRemoveThroughTheCloudScripts()
     {
         PlayFabStandIn.AddAccount("Alice", null, "alice-phone");
         PlayerPrefs.SetString("yourname", "Meg");
@@ -300,7 +300,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L1_ConnectAndRooms_JoinsOrCreatesRoomsAndShowsFailures()
+    public void ConnectAndRooms_JoinsOrCreatesRoomsAndShowsFailures()
     {
         PlayerPrefs.SetInt("Mode", 5);
         PlayerPrefs.SetString("yourname", "Ann");
@@ -344,7 +344,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L1_LostOrNoConnection_ShowsTheFailureAndLeavesForTheMenu()
+    public void LostOrNoConnection_ShowsTheFailureAndLeavesForTheMenu()
     {
         Player.SetBuildScenes("Menu", "Lobby");
         Player.RegisterScene("Menu", () => Menu());
@@ -365,7 +365,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L2_RoomScreen_ShownOnTheJoinListsThePlayersCountsDownAndStartsOnce()
+    public void RoomScreen_ShownOnTheJoinListsThePlayersCountsDownAndStartsOnce()
     {
         int loads = 0;
         Player.RegisterScene("Western", () => loads++);
@@ -401,7 +401,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L2_HiddenRoom_TheMasterStartsWithTheButton()
+    public void HiddenRoom_TheMasterStartsWithTheButton()
     {
         Player.RegisterScene("Western", () => { });
         var screen = RoomScreen();
@@ -421,7 +421,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L3_Chat_SendsNonBlankLinesNewestFirst()
+    public void Chat_SendsNonBlankLinesNewestFirst()
     {
         Lobby();
         var chat = Add<ChatScript>("Chat");
@@ -448,7 +448,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L4_LobbyPlayer_SpawnsTheCharacterAndTheArrowFollowsIt()
+    public void LobbyPlayer_SpawnsTheCharacterAndTheArrowFollowsIt()
     {
         SaveSystem.SetInt("Character", 2);
         SaveSystem.SetInt("Hat2", 5);
@@ -486,7 +486,7 @@ public class OnlineTests : HostTest
     }
 
     [Fact]
-    public void L5_Loading_WaitsLoadsTheMatchAndReportsIt()
+    public void Loading_WaitsLoadsTheMatchAndReportsIt()
     {
         var keys = Player.Prefab("Keys");
         void Keep()

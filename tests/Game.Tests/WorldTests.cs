@@ -247,7 +247,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W1_ZombieWaves_AWaveChasesAndFallsThenTheBossFight()
+    public void ZombieWaves_AWaveChasesAndFallsThenTheBossFight()
     {
         var mate = Obj("Mate");
         mate.AddComponent<PhotonView>().ownerId = 2;
@@ -330,7 +330,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W1_OnlineBot_DiesAndGoesByItsOwnersMessagesOnly()
+    public void OnlineBot_DiesAndGoesByItsOwnersMessagesOnly()
     {
         var bm = Zombies(1, true);
         var bot = PhotonNetwork.Instantiate("Zombie", new Vector3(60, 0, 0), Quaternion.identity, 0, new object[] { 0, 3001, 0, 0, 1f, 40f, 2.5f, 10f });
@@ -348,7 +348,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W1_WaveFormulas_GrowWithTheDifficultyUpToTheSpeedCap()
+    public void WaveFormulas_GrowWithTheDifficultyUpToTheSpeedCap()
     {
         var bm = Zombies(7);
         Player.Run(33);
@@ -372,7 +372,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W2_RocketRide_RocketsBoxesScoreAndDeath()
+    public void RocketRide_RocketsBoxesScoreAndDeath()
     {
         Scene(2);
         SaveSystem.SetInt("rocketrecord", 1);
@@ -425,7 +425,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W3_Train_CarsFollowTheLoopByServerTime()
+    public void Train_CarsFollowTheLoopByServerTime()
     {
         var g = Obj("Train");
         var loop = Loop(g);
@@ -451,7 +451,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W3_GetPoint_InterpolatesAlongTheLoopAndClosesIt()
+    public void GetPoint_InterpolatesAlongTheLoopAndClosesIt()
     {
         var loop = Activate(Loop(Obj("Loop")));
         Player.Step();
@@ -463,7 +463,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W4_Trees_AHitMakesAnImpostorTheFallHidesTheTreeAndClearsShadow()
+    public void Trees_AHitMakesAnImpostorTheFallHidesTheTreeAndClearsShadow()
     {
         Scene(1);
         var map = new Texture2D(10, 10);
@@ -522,7 +522,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W4_TreeTools_CopyPlantAndThinTheTerrainTrees()
+    public void TreeTools_CopyPlantAndThinTheTerrainTrees()
     {
         var spots = new[] { new Vector3(0.1f, 0, 0.2f), new Vector3(0.9f, 0, 0.5f), new Vector3(0.3f, 0, 0.7f), new Vector3(0.7f, 0, 0.4f) };
         var source = Land(spots);
@@ -558,7 +558,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W5_Houses_ABrokenWallCutsItsTrianglesAndTakesWhatItHeld()
+    public void Houses_ABrokenWallCutsItsTrianglesAndTakesWhatItHeld()
     {
         Scene(1);
         var walls = Part("Walls", new[] { "Floor", "Wall", "Shelf" }, new[] { new[] { 0, 1, 2, 1, 4, 1 }, new[] { 0, 0, 1, 1, 3, 1 } },
@@ -595,7 +595,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W5_Bookkeeping_LoadStartDestroyAndRootsAcrossParts()
+    public void Bookkeeping_LoadStartDestroyAndRootsAcrossParts()
     {
         Scene(1);
         var p = Part("P", new[] { "A", "B" }, new[] { new[] { 0, 1, 2, 1 } }, new[] { new[] { 0, 1, 1, 0 }, new[] { 0, 0 } });
@@ -618,7 +618,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W6_LodsAndLightmaps_MeshBySquaredDistanceAndSlotsAfterTheScenes()
+    public void LodsAndLightmaps_MeshBySquaredDistanceAndSlotsAfterTheScenes()
     {
         Cam();
         var meshes = new[] { new Mesh(), new Mesh() };
@@ -676,7 +676,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W6_Motion_EachFrameAddsItsTurnOrOffset()
+    public void Motion_EachFrameAddsItsTurnOrOffset()
     {
         var turn = Look<RotateObject>("Turn");
         Set(turn, "Rotate", new Vector3(0, 2, 0));
@@ -709,7 +709,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W6_Cosmetics_ChosenFromSavesDataOrChanceAtStart()
+    public void Cosmetics_ChosenFromSavesDataOrChanceAtStart()
     {
         var items = Cloth();
         SaveSystem.SetInt("Hat0", 1);
@@ -774,7 +774,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W6_ButtonsAndKeys_DoWhatTheyAreWiredTo()
+    public void ButtonsAndKeys_DoWhatTheyAreWiredTo()
     {
         Cam();
         int android = 0, ios = 0, modo = 0;
@@ -841,7 +841,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W7_Captures_OnePngPerChildAndSkinWithAlphaFromTwoRenders()
+    public void Captures_OnePngPerChildAndSkinWithAlphaFromTwoRenders()
     {
         var cam = Cam();
         Player.SetScreenSize(4, 2);
@@ -877,7 +877,7 @@ public class WorldTests : HostTest
     }
 
     [Fact]
-    public void W8_Saves_SurviveARestartAndRefuseAForeignFile()
+    public void Saves_SurviveARestartAndRefuseAForeignFile()
     {
         SaveSystem.SetInt("Hat0", 3);
         SaveSystem.SetString("yourname", "Ann");
