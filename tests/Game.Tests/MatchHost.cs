@@ -8,7 +8,7 @@ using UnityStandardAssets.Cameras;
 public abstract class MatchHost : HostTest
 {
     protected IngameManager IM;
-    protected IngameScript Iss;
+    protected IngameScript IngameScript;
     protected GuiManager Gui;
     protected ThirdPersonCamera Cam;
     protected PlayerCounterGui Counter;
@@ -32,7 +32,7 @@ public abstract class MatchHost : HostTest
         return c;
     }
 
-    static GameObject Pf(string name, Transform parent = null, string tag = "Untagged")
+    static GameObject Prefab(string name, Transform parent = null, string tag = "Untagged")
     {
         var g = Player.Prefab(name, parent);
         g.tag = tag;
@@ -41,20 +41,20 @@ public abstract class MatchHost : HostTest
 
     static void Pickup(string name, int id)
     {
-        var p = Pf(name);
+        var p = Prefab(name);
         p.AddComponent<PhotonView>();
         p.AddComponent<BoxCollider>();
         p.AddComponent<PickUpWeapon>().weaponID = id;
-        var mesh = Pf("Mesh", p.transform);
+        var mesh = Prefab("Mesh", p.transform);
         mesh.AddComponent<MeshRenderer>();
         mesh.AddComponent<ParticleSystem>();
         mesh.AddComponent<LodScript>();
         Player.AddResource(name, p);
     }
 
-    static Item It(string name, WeaponType type, string rarity)
+    static Item WeaponEntry(string name, WeaponType type, string rarity)
     {
-        var gun = Pf(name);
+        var gun = Prefab(name);
         gun.AddComponent<Gun>().isChainSaw = type == WeaponType.ChainSaw;
         return new Item { name = name, prefab = gun, type = type, rarity = rarity };
     }
@@ -135,23 +135,23 @@ public abstract class MatchHost : HostTest
         IngameManager.isBattleRoyale = false;
         typeof(IngameManager).GetField("stormState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         var items = ScriptableObject.CreateInstance<WeaponItems>();
-        items.Items = new[] { It("Pistol", WeaponType.Pistol, "Common"), It("Pistol", WeaponType.Pistol, "Uncommon"), It("Saw", WeaponType.ChainSaw, "Common"), It("Medkit", WeaponType.Medkit, "Common"), new Item { name = "Slot", rarity = "Rare" } };
+        items.Items = new[] { WeaponEntry("Pistol", WeaponType.Pistol, "Common"), WeaponEntry("Pistol", WeaponType.Pistol, "Uncommon"), WeaponEntry("Saw", WeaponType.ChainSaw, "Common"), WeaponEntry("Medkit", WeaponType.Medkit, "Common"), new Item { name = "Slot", rarity = "Rare" } };
         Player.AddResource("WeaponItems", items);
         Pickup("Pistol", 0);
         Pickup("Medkit", 3);
         Pickup("Wood2", -1);
 
         var cloth = ScriptableObject.CreateInstance<ClothItems>();
-        var horseModel = Pf("HorseModel");
+        var horseModel = Prefab("HorseModel");
         horseModel.AddComponent<Animator>();
         cloth.HorseModels = new[] { horseModel };
         cloth.CharacterSkins = Enumerable.Range(0, 7).Select(_ => new ClothItems.CharacterSkin { skinDats = new ClothItems.SkinDat[1] }).ToArray();
-        var horse = Pf("Horse");
-        Put<HorseScript>(horse, ("Arrow", Pf("Arrow", horse.transform).transform), ("clothItems", cloth));
+        var horse = Prefab("Horse");
+        Put<HorseScript>(horse, ("Arrow", Prefab("Arrow", horse.transform).transform), ("clothItems", cloth));
         horse.AddComponent<AudioSource>().enabled = false;
 
-        var enemy = Pf("Enemy", null, "Enemy");
-        var player = Pf("Player0", null, "Player");
+        var enemy = Prefab("Enemy", null, "Enemy");
+        var player = Prefab("Player0", null, "Player");
         player.AddComponent<PhotonView>();
         player.AddComponent<Rigidbody>();
         player.AddComponent<CapsuleCollider>();
@@ -161,14 +161,14 @@ public abstract class MatchHost : HostTest
         player.AddComponent<Inventory>();
         player.AddComponent<ResetOnDeath>();
         player.AddComponent<StormState>();
-        Pf("Body", player.transform).AddComponent<SkinnedMeshRenderer>();
+        Prefab("Body", player.transform).AddComponent<SkinnedMeshRenderer>();
         Player.AddResource("Player0", player);
-        var revive = Pf("ReviveCollider");
+        var revive = Prefab("ReviveCollider");
         var sphere = revive.AddComponent<SphereCollider>();
         sphere.isTrigger = true;
         sphere.radius = 1;
-        var rc = Pf("Canvas", revive.transform);
-        Put<ReviveGui>(Pf("Gui", rc.transform), ("Slider", Bar(Pf("Bar", rc.transform))));
+        var rc = Prefab("Canvas", revive.transform);
+        Put<ReviveGui>(Prefab("Gui", rc.transform), ("Slider", Bar(Prefab("Bar", rc.transform))));
         Put<ReviveCollider>(revive, ("ReviveCanvas", rc.transform));
         Player.AddResource("ReviveCollider", revive);
 
@@ -176,10 +176,10 @@ public abstract class MatchHost : HostTest
         enemy.AddComponent<CapsuleCollider>();
         enemy.AddComponent<CharacterMotor>();
         enemy.AddComponent<CharacterHealth>();
-        Pf("Body", enemy.transform).AddComponent<SkinnedMeshRenderer>();
-        Put<AIInventory>(enemy, ("WeaponPlaceTransform", Pf("Hand", enemy.transform).transform));
+        Prefab("Body", enemy.transform).AddComponent<SkinnedMeshRenderer>();
+        Put<AIInventory>(enemy, ("WeaponPlaceTransform", Prefab("Hand", enemy.transform).transform));
         for (int i = 0; i < 7; i++) Player.AddResource("Enemy" + i, enemy);
-        var gong = Pf("WinGong");
+        var gong = Prefab("WinGong");
 
         var camGo = Obj("Camera");
         camGo.tag = "MainCamera";
@@ -194,7 +194,7 @@ public abstract class MatchHost : HostTest
         Ui("Buttons", true, canvas.transform);
         var tree = Ui("TreeHealth", false, canvas.transform);
         var scope = Add<Image>("Scope", canvas.transform);
-        var pickBtn = Pf("PickUpButton");
+        var pickBtn = Prefab("PickUpButton");
         pickBtn.AddComponent<RectTransform>();
         pickBtn.AddComponent<PickUpBtn>();
         EndScreen = Obj("EndScreen", canvas.transform);
@@ -238,14 +238,14 @@ public abstract class MatchHost : HostTest
         full.AddComponent<Image>();
         var stormBg = Ui("StormBG", false, mapGo.transform);
         stormBg.AddComponent<Image>();
-        Map = Put<MiniMapScript>(mapGo, ("Arrow", Ui("Arrow", true, mapGo.transform).GetComponent<RectTransform>()), ("EnemyPoint", Pf("EnemyPoint")),
+        Map = Put<MiniMapScript>(mapGo, ("Arrow", Ui("Arrow", true, mapGo.transform).GetComponent<RectTransform>()), ("EnemyPoint", Prefab("EnemyPoint")),
             ("stormCircle", Ui("Circle", false, mapGo.transform).GetComponent<RectTransform>()), ("stormBG", stormBg), ("Map", full.GetComponent<RectTransform>()), ("FullMapOff", Ui("Off", false)));
         Map.spawnEnemies = Spawner;
         Spawner.miniMapScript = Map;
         Activate(Spawner);
 
         var imGo = Obj("IngameManager");
-        Iss = Put<IngameScript>(imGo, ("spawnPoints", Spawns.ToArray()));
+        IngameScript = Put<IngameScript>(imGo, ("spawnPoints", Spawns.ToArray()));
         imGo.AddComponent<PhotonView>();
         imGo.AddComponent<MSSceneControllerFree>();
         var bound = Obj("MapBound").transform;

@@ -13,11 +13,11 @@ public class MatchTests : MatchHost
         Scene(0, true);
         Assert.Equal(new[] { -200f, 200f, -100f, 200f }, IM.MapBounds);
         Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.room != null);
-        Assert.Equal(Spawns.OrderBy(v => v.x).ThenBy(v => v.z), Iss.SpawnPoints.OrderBy(v => v.x).ThenBy(v => v.z));
+        Assert.Equal(Spawns.OrderBy(v => v.x).ThenBy(v => v.z), IngameScript.SpawnPoints.OrderBy(v => v.x).ThenBy(v => v.z));
         Assert.Equal(3, Bots.Length);
-        Assert.Equal(Iss.SpawnPoints[2], Bots[0].transform.position);
+        Assert.Equal(IngameScript.SpawnPoints[2], Bots[0].transform.position);
         Assert.Equal(2, Bots[0]._actor.Side);
-        Assert.Equal(Iss.SpawnPoints[1], Me.transform.position);
+        Assert.Equal(IngameScript.SpawnPoints[1], Me.transform.position);
         Assert.True(JumpButton.activeSelf);
         Assert.False(Joystick.activeSelf);
         Assert.Equal("4", Left.text);
@@ -387,7 +387,7 @@ public class MatchTests : MatchHost
             Player.Reset();
             Random.InitState(seed);
             Online(5, 1, new ExitGames.Client.Photon.Hashtable { { "random", room } });
-            return Iss.SpawnPoints;
+            return IngameScript.SpawnPoints;
         }
         var a = Order(77, 1);
         Assert.Equal(Spawns.OrderBy(v => v.x), a.OrderBy(v => v.x));
