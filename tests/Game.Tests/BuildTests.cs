@@ -42,7 +42,7 @@ public class BuildTests : HostTest
         return p;
     }
 
-    // The match scene of the building jobs: ground, camera, HUD, build system, a local player at (1,0,1) in cell (1,1,1).
+    // The match scene of the building tests: ground, camera, HUD, build system, a local player at (1,0,1) in cell (1,1,1).
     void Scene(int mode)
     {
         PlayerPrefs.SetInt("Mode", mode);

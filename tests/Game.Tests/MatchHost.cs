@@ -128,7 +128,7 @@ public abstract class MatchHost : HostTest
         if (down) b.OnPointerDown(null); else b.OnPointerUp(null);
     }
 
-    /// <summary>The "Western" scene: what the jobs of the match touch, placeholders for art.</summary>
+    /// <summary>The "Western" scene: what the match tests touch, placeholders for art.</summary>
     protected void Scene(int mode, bool nullInJump = false)
     {
         PlayerPrefs.SetInt("Mode", mode);
