@@ -41,9 +41,9 @@ public class OnlineTests : HostTest
         return Activate(popup);
     }
 
-    static Text T(object owner, string field) => (Text)Get(owner, field);
+    static Text TextOf(object owner, string field) => (Text)Get(owner, field);
 
-    static GameObject G(object owner, string field) => (GameObject)Get(owner, field);
+    static GameObject ObjectOf(object owner, string field) => (GameObject)Get(owner, field);
 
     static string Scene() => SceneManager.GetActiveScene().name;
 
@@ -114,19 +114,19 @@ public class OnlineTests : HostTest
         var hard = Diff(3, 500);
         Player.Run(0.2f);
 
-        Assert.False(G(easy, "LockImage").activeSelf);
-        Assert.True(G(hard, "LockImage").activeSelf);
-        Assert.Equal("500", G(hard, "CostImage").GetComponent<Text>().text);
-        Assert.Contains("17", T(easy, "yourRecord").text);
-        Assert.EndsWith("\n42 只", T(easy, "onlineWeek").text);
-        Assert.Equal("--", T(mid, "onlineWeek").text);
+        Assert.False(ObjectOf(easy, "LockImage").activeSelf);
+        Assert.True(ObjectOf(hard, "LockImage").activeSelf);
+        Assert.Equal("500", ObjectOf(hard, "CostImage").GetComponent<Text>().text);
+        Assert.Contains("17", TextOf(easy, "yourRecord").text);
+        Assert.EndsWith("\n42 只", TextOf(easy, "onlineWeek").text);
+        Assert.Equal("--", TextOf(mid, "onlineWeek").text);
 
         hard.Press();
         Assert.True(menu.Donthaveenught.activeSelf);
-        Assert.True(G(hard, "LockImage").activeSelf);
+        Assert.True(ObjectOf(hard, "LockImage").activeSelf);
         mid.Press();
         Assert.False(menu.Donthaveenught.activeSelf);
-        Assert.False(G(mid, "LockImage").activeSelf);
+        Assert.False(ObjectOf(mid, "LockImage").activeSelf);
         Assert.Equal(50, MoneyPanelScript.GetMoney());
         mid.Press();
         Player.Step();
@@ -138,7 +138,7 @@ public class OnlineTests : HostTest
         PlayFabStandIn.Offline = true;
         easy = Diff(1, 0);
         Player.Run(0.2f);
-        Assert.EndsWith("\n42 只", T(easy, "onlineWeek").text);
+        Assert.EndsWith("\n42 只", TextOf(easy, "onlineWeek").text);
         easy.Press();
         Player.Step();
         Assert.Equal("Loading", Scene());
@@ -183,8 +183,8 @@ public class OnlineTests : HostTest
         board.SetState(0);
         Player.Run(0.1f);
         Assert.Equal("Upps.. Failed to load!", note.text);
-        Assert.Equal("Cannot resolve destination host\nPlease check your internet connection!", T(popup, "message").text);
-        Assert.True(G(popup, "popup").activeSelf);
+        Assert.Equal("Cannot resolve destination host\nPlease check your internet connection!", TextOf(popup, "message").text);
+        Assert.True(ObjectOf(popup, "popup").activeSelf);
         NoErrors();
     }
 
@@ -226,7 +226,7 @@ public class OnlineTests : HostTest
         field.ChangeName("Al");
         Player.Run(0.2f);
         Assert.Equal(name, PlayFabStandIn.GetDisplayName(me));
-        Assert.Equal("必须在3到15个字符之间", T(popup, "message").text);
+        Assert.Equal("必须在3到15个字符之间", TextOf(popup, "message").text);
         NoErrors();
     }
 
@@ -324,7 +324,7 @@ public class OnlineTests : HostTest
         PhotonNetwork.LeaveRoom();
         PlayerPrefs.SetInt("Mode", 11);
         PlayerPrefs.SetInt("biDifficult", 3);
-        T(lobby, "_roomName").text = "abc";
+        TextOf(lobby, "_roomName").text = "abc";
         lobby.OnClick_CreatePrivateRoom();
         Player.Run(0.1f);
         room = PhotonNetwork.room;
@@ -334,7 +334,7 @@ public class OnlineTests : HostTest
 
         PhotonNetwork.LeaveRoom();
         PhotonNetwork.StandInServer.AddRoom("TAKEN");
-        T(lobby, "_roomName").text = "taken";
+        TextOf(lobby, "_roomName").text = "taken";
         lobby.OnClick_CreatePrivateRoom();
         Player.Run(0.1f);
         Assert.Null(PhotonNetwork.room);
@@ -382,14 +382,14 @@ public class OnlineTests : HostTest
         Assert.Equal(new[] { "Player", "Bob" }, list.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
         Assert.Equal("等待更多玩家 (3:24)", screen.StartText.text);
         Assert.Equal(screen.StartText.text, screen.StartText2.text);
-        Assert.Equal("玩家(2):", T(screen, "playerHeader").text);
-        Assert.Equal("游戏时间: 6 分钟", T(screen, "GameTimeText").text);
+        Assert.Equal("玩家(2):", TextOf(screen, "playerHeader").text);
+        Assert.Equal("游戏时间: 6 分钟", TextOf(screen, "GameTimeText").text);
         Assert.Equal(6, room.CustomProperties["GameTime"]);
 
         PhotonNetwork.StandInServer.RemovePlayer(bob.ID);
         Player.Run(210f);
         Assert.Equal("开始游戏", screen.StartText.text);
-        Assert.Equal("玩家(1):", T(screen, "playerHeader").text);
+        Assert.Equal("玩家(1):", TextOf(screen, "playerHeader").text);
         Assert.True(room.IsOpen && !overlay.activeSelf);
         PhotonNetwork.StandInServer.AddPlayer("(2)Cy");
         Player.Run(2f);
@@ -411,9 +411,9 @@ public class OnlineTests : HostTest
         Player.Run(0.1f);
         Assert.StartsWith("房间", PhotonNetwork.room.Name);
         Assert.Equal("开始", screen.StartText.text);
-        Assert.Equal("Invite friends", T(screen, "TipText").text);
-        Assert.True(G(screen, "SetGameTime").activeSelf);
-        Assert.False(G(screen, "SetGameTime").GetComponentInChildren<InputField>().readOnly);
+        Assert.Equal("Invite friends", TextOf(screen, "TipText").text);
+        Assert.True(ObjectOf(screen, "SetGameTime").activeSelf);
+        Assert.False(ObjectOf(screen, "SetGameTime").GetComponentInChildren<InputField>().readOnly);
         Assert.True(Player.Press(screen.StartButton));
         Player.Run(1.5f);
         Assert.Equal("Western", Scene());
