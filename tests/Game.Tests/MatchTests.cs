@@ -33,13 +33,13 @@ public class MatchTests : MatchHost
         Assert.InRange(Storm.localScale.x, 350, 352);
         var hp = Me.GetComponent<CharacterHealth>();
         Assert.Equal(100f, hp.Health);
-        var tex = Storm.GetComponent<Renderer>().material;
+        var material = Storm.GetComponent<Renderer>().material;
         IM.OnPhotonCustomRoomPropertiesChanged(new ExitGames.Client.Photon.Hashtable { { "startTime", PhotonNetwork.ServerTimestamp - 370000 } });
         Player.Run(2);
         Assert.Equal("0:48", TimeText.text);
         Assert.True(Gui.EndRevival.activeSelf);
         Assert.Equal(32f, Storm.localScale.x, 1);
-        Assert.Equal(0.32f, tex.GetTextureScale("_NoiseTex").x, 2);
+        Assert.Equal(0.32f, material.GetTextureScale("_NoiseTex").x, 2);
         Assert.True(((GameObject)Get(IM, "stromImage")).activeSelf);
         Assert.Equal(80f, hp.Health);
         IM.OnPhotonCustomRoomPropertiesChanged(new ExitGames.Client.Photon.Hashtable { { "startTime", -500000 } });
